@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Fog : MonoBehaviour {
+	void Update () {
+        RenderSettings.fogColor = RenderSettings.skybox.GetColor("_Tint");
+    }
+}

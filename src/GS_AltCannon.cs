@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class GS_AltCannon : GS_SliderBase
+{
+    protected override void Start()
+    {
+        base.Start();
+
+        GetSavedValue(GameControl.control.cannonAltRot);
+    }
+
+    protected override void OnSliderValueChange()
+    {
+        SetMusicVolume();
+    }
+
+    /// <summary>
+    /// Writes the whole slider position, unscaled, into cannonAltRot.
+    /// </summary>
+    void SetMusicVolume()
+    {
+        slider.value = Value;
+        GameControl.control.cannonAltRot = Value;
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Damages, knocks back and can ignite colliders tagged "BulletHit". Colliders tagged "BulletDodge"
+/// only get their dust effect switched on.
+/// </summary>
+public class HurtOnTrigger : MonoBehaviour
+{
+    private void Update()
+    {
+        if (this.ToggleColli == null)
+        {
+            return;
+        }
+        this.timer += Time.deltaTime;
+        if (this.timer > 0.1f)
+        {
+            this.ToggleColli.enabled = !this.ToggleColli.enabled;
+        }
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.gameObject.CompareTag("BulletDodge"))
+        {
+            Flammable component = other.GetComponent<Flammable>();
+            if (component != null)
+            {
+                // Sets the dust timer and turns on dust emission. Nothing else happens to a
+                // "BulletDodge" collider unless it is also a hit.
+                component.DustTimer = 0.3f;
+                ParticleSystem.EmissionModule emission = component.DustPart.emission;
+                emission.enabled = true;
+            }
+        }
+        if (!other.gameObject.CompareTag("BulletHit"))
+        {
+            return;
+        }
+        Rigidbody component2 = other.gameObject.GetComponent<Rigidbody>();
+        if (component2 != null)
+        {
+            // The height difference is dropped, so the push is horizontal: an offset of (3, 5, 4)
+            // becomes (0.6, 0, 0.8) × 100 as an impulse.
+            Vector3 vector = component2.position - base.transform.position;
+            vector.y = 0f;
+            component2.AddForceAtPosition(vector.normalized * 100f, base.transform.position, ForceMode.Impulse);
+        }
+        Health component3 = other.gameObject.GetComponent<Health>();
+        if (component3 != null)
+        {
+            component3.RecieveDamage(this.Damage);
+        }
+        if (this.Flammable)
+        {
+            Flammable component4 = other.gameObject.GetComponent<Flammable>();
+            if (component4 != null)
+            {
+                component4.StartBurn();
+            }
+        }
+        if (this.DestroyOnHit)
+        {
+            UnityEngine.Object.Destroy(base.gameObject);
+        }
+    }
+
+    public float Damage = 1.5f;
+
+    public bool DestroyOnHit;
+
+    public bool Flammable;
+
+    public Collider ToggleColli;
+
+    private float timer;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Photon.Pun;
+
+namespace pelberia
+{
+    public class DummyFetch : MonoBehaviour
+    {
+
+        public OnlineDummy Dummy;
+    }
+}
