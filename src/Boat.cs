@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Photon.Pun;
-using pelberia.Online;
+using static pelberia.Online;
 
 /// <summary>
 /// Physics body that steers toward BoatPoints[selected], keeps itself level with torque, and

@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using Rewired;
 using UnityEngine.UI;
-using pelberia.Online;
+using static pelberia.Online;
 
 /// <summary>
 /// Charged bomb throw: holding a direction button charges and aims, releasing throws; state changes

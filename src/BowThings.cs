@@ -3,7 +3,6 @@ using UnityEngine;
 using Photon.Pun;
 using Rewired;
 using TMPro;
-using pelberia.Online;
 
 /// <summary>
 /// Drives the local player's bow: holding one of three buttons aims a shot kind, releasing fires

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Rewired;
 using pelberia;
-using pelberia.Online;
+using static pelberia.Online;
 using Photon.Pun;
 
 /// <summary>

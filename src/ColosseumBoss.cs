@@ -3,7 +3,6 @@ using Photon.Pun;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using pelberia.Online;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using System.Collections.Generic;

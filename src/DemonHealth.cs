@@ -1,6 +1,5 @@
 using Photon.Pun;
 using pelberia;
-using pelberia.Online;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using boatbuds;
 using Photon.Pun;
 using pelberia;
-using pelberia.Online;
 using UnityEngine;
 using UnityEngine.UI;
 

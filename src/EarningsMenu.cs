@@ -1,4 +1,3 @@
-using pelberia.SoverChat;
 using UnityEngine;
 using UnityEngine.UI;
 using Rewired;

@@ -1,5 +1,4 @@
 using pelberia;
-using pelberia.Online;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Rewired;
 using pelberia;
-using pelberia.Online;
 
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using pelberia.Online;
+using static pelberia.Online;
 using UnityEngine;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;

@@ -1,6 +1,6 @@
 using boatbuds;
 using Photon.Pun;
-using pelberia.Online;
+using static pelberia.Online;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using Photon.Pun;
 using Rewired;
-using pelberia.Online;
+using static pelberia.Online;
 using UnityEngine;
 
 /// <summary>

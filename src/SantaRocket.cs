@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Photon.Pun;
 using Photon.Realtime;
 using Rewired;
-using pelberia.Online;
+using static pelberia.Online;
 using boatbuds;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Photon.Pun;
 using Photon.Realtime;
-using pelberia.Online;
+using static pelberia.Online;
 
 /// <summary>
 /// Holds its full size for ShrinkDelay seconds, then shrinks in X and Z by 7.5% of full size per

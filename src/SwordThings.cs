@@ -1,7 +1,6 @@
 using UnityEngine;
 using Photon.Pun;
 using Rewired;
-using pelberia.Online;
 
 /// <summary>
 /// Drives one character's sword: held direction buttons charge a swing, release launches it,

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Photon.Pun;
 using Rewired;
 using UnityEngine;
+using static pelberia.Online;
 
 /// <summary>
 /// Runs the betting table: two pots, A and B, a random side that wins, and each local player's

@@ -3,7 +3,7 @@ using UnityEngine;
 using Photon.Pun;
 using UnityEngine.SceneManagement;
 using Rewired;
-using pelberia.Online;
+using static pelberia.Online;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>

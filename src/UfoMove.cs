@@ -5,7 +5,7 @@ using Photon.Pun;
 using UnityEngine.SceneManagement;
 using Rewired;
 using Photon.Realtime;
-using pelberia.Online;
+using static pelberia.Online;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using pelberia.Online;
+using static pelberia.Online;
 using Photon.Pun;
 using Rewired;
 

@@ -78,7 +78,7 @@ namespace pelberia
                     if(playerCheckTimer > 0.5f)
                     {
                         playerCheckTimer = -0.5f;
-                        LanderDummy[] dummies = GameObject.Find("Dummies").GetComponentsInChildren<LanderDummy>();
+                        OnlineDummy[] dummies = GameObject.Find("Dummies").GetComponentsInChildren<OnlineDummy>();
                         playerCount = dummies.Length;
                         if(playerCount >= minPlayers)
                         {
@@ -108,7 +108,7 @@ namespace pelberia
                                 SpawnPoints[i] = SpawnPoints[j];
                                 SpawnPoints[j] = temp;
                             }
-                            LanderDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<LanderDummy>();
+                            OnlineDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<OnlineDummy>();
                             for (int i = 0; i < lots.Length; i++)
                             {
                                 lots[i].PV.RPC("Respawn", RpcTarget.Others, SpawnPoints[i].position + Vector3.up * 0.5f, SpawnPoints[i].rotation);
@@ -127,9 +127,9 @@ namespace pelberia
                     if(stateTimer > 0.5f)
                     {
                         stateTimer = 0;
-                        List<LanderDummy> liveLanders = new List<LanderDummy>();
-                        LanderDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<LanderDummy>();
-                        foreach (LanderDummy lot in lots)
+                        List<OnlineDummy> liveLanders = new List<OnlineDummy>();
+                        OnlineDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<OnlineDummy>();
+                        foreach (OnlineDummy lot in lots)
                         {
                             if(lot.ActiveInRound)
                             {
@@ -178,8 +178,8 @@ namespace pelberia
                     {
                         playerCheckTimer = 0;
                         int activePlayers = 0;
-                        LanderDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<LanderDummy>();
-                        foreach (LanderDummy lot in lots)
+                        OnlineDummy[] lots = GameObject.Find("Dummies").GetComponentsInChildren<OnlineDummy>();
+                        foreach (OnlineDummy lot in lots)
                         {
                             if(lot.ActiveInRound)
                             {

@@ -214,8 +214,8 @@ namespace pelberia
                     {
                         int playersinround = 0;
                         playerCheckTimer = 0f;
-                        LanderDummy[] strrr = GameObject.Find("Dummies").GetComponentsInChildren<LanderDummy>();
-                        foreach (LanderDummy ch in strrr)
+                        OnlineDummy[] strrr = GameObject.Find("Dummies").GetComponentsInChildren<OnlineDummy>();
+                        foreach (OnlineDummy ch in strrr)
                         {
                             if (ch.ActiveInRound)
                             {
