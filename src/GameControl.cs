@@ -82,10 +82,9 @@ public class GameControl : MonoBehaviour {
 	}
 
 	void Start() {
-		// The frame cap is applied before LoadSettings, so it uses the field's inspector value
-		// rather than the loaded or default value.
-		Application.targetFrameRate = control.maxFPS;
+		// The frame cap is applied after LoadSettings, so it uses the loaded or default value.
 		LoadSettings();
+		Application.targetFrameRate = control.maxFPS;
 		LoadGameThings();
 	}
 

@@ -21,6 +21,7 @@ namespace StandIns {
 			SceneManager.Reset();
 			GUI.Drawn.Clear();
 			UnityEngine.Debug.Lines.Clear();
+			UnityEngine.Physics.Reset();
 			Rewired.ReInput.Reset();
 			Photon.Pun.PhotonNetwork.Reset();
 			UnityEngine.Random.InitState(1);

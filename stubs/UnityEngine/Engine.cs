@@ -173,6 +173,12 @@ namespace UnityEngine {
 					foreach (object x in l) nl.Add(Remap(x, map));
 					return nl;
 				}
+				case object o when o.GetType().IsClass && o.GetType().IsSerializable && !(o is string) && !(o is Delegate): {
+					object copy = Activator.CreateInstance(o.GetType(), true);
+					foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+						if (!f.IsInitOnly) f.SetValue(copy, Remap(f.GetValue(o), map));
+					return copy;
+				}
 				default: return v;
 			}
 		}
@@ -312,7 +318,15 @@ namespace UnityEngine {
 	public static class JsonUtility {
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 		public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
-		public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
+		/// <summary>Unreadable JSON throws ArgumentException, as Unity's does.</summary>
+		public static T FromJson<T>(string json) {
+			try {
+				return JsonSerializer.Deserialize<T>(json, options);
+			}
+			catch (JsonException e) {
+				throw new ArgumentException("JSON parse error: " + e.Message);
+			}
+		}
 	}
 
 	public class TextAsset : Object {

@@ -180,7 +180,7 @@ namespace UnityEngine {
 			float n01 = Grad(perm[perm[xi] + yi + 1], xf, yf - 1f);
 			float n11 = Grad(perm[perm[xi + 1] + yi + 1], xf - 1f, yf - 1f);
 			float n = LerpUnclamped(LerpUnclamped(n00, n10, u), LerpUnclamped(n01, n11, u), v);
-			return 0.5f + n * 0.70710677f;
+			return 0.5f + n * 0.5f;
 		}
 		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
 		static float Grad(int h, float x, float y) {
@@ -624,10 +624,10 @@ namespace UnityEngine {
 		}
 		static float WrapDegrees(double rad) {
 			double d = rad * (180.0 / Math.PI);
-			// Leave tiny negatives near 0 alone rather than turning them into 359.99...
-			if (d < -0.005) d += 360.0;
-			else if (d > 359.995) d -= 360.0;
-			return (float)d;
+			// Into [0,360); anything within 0.005 degrees below 360 (rounding noise around 0) becomes 0.
+			if (d < 0.0) d += 360.0;
+			if (d >= 359.995) d = 0.0;
+			return (float)(d + 0.0);
 		}
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CameraTransition : MonoBehaviour
+{
+    public void StartTransition(bool winner)
+    {
+    }
+}

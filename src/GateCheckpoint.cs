@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GateCheckpoint : MonoBehaviour
+{
+    public void ResetGate()
+    {
+    }
+}

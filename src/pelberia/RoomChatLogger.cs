@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace pelberia
+{
+    public class RoomChatLogger : MonoBehaviour
+    {
+        public bool connecting;
+    }
+}
