@@ -22,6 +22,7 @@ namespace StandIns {
 			GUI.Drawn.Clear();
 			UnityEngine.Debug.Lines.Clear();
 			UnityEngine.Physics.Reset();
+			ResetGraphics();
 			Rewired.ReInput.Reset();
 			Photon.Pun.PhotonNetwork.Reset();
 			UnityEngine.Random.InitState(1);

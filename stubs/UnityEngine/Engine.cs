@@ -123,7 +123,7 @@ namespace UnityEngine {
 			GameObject copy = CloneTree(srcGo.transform, map).gameObject;
 			copy.name = srcGo.name + "(Clone)";
 			foreach (var pair in map.ToList())
-				if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+				if (pair.Key is Component from && from != from.gameObject.transform) CopyFields(from, (Component)pair.Value, map);
 			Transform ct = copy.transform;
 			if (parent != null) ct.SetParent(parent, false);
 			if (pos.HasValue) { ct.position = pos.Value; ct.rotation = rot.Value; }
@@ -138,7 +138,7 @@ namespace UnityEngine {
 			t.localPosition = src.localPosition; t.localRotation = src.localRotation; t.localScale = src.localScale;
 			map[src.gameObject] = go; map[src] = t;
 			foreach (Component c in src.gameObject.components)
-				if (!(c is Transform) && !c.destroyed) {
+				if (c != src && !c.destroyed) {
 					var nc = (Component)Activator.CreateInstance(c.GetType(), true);
 					nc.gameObject = go;
 					go.components.Add(nc);
@@ -153,7 +153,7 @@ namespace UnityEngine {
 			return t;
 		}
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
-			for (Type type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != null; type = type.BaseType)
+			for (Type type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Transform) && type != typeof(Component) && type != null; type = type.BaseType)
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Assembly == typeof(Engine).Assembly;
 					if (serialized && !f.IsInitOnly) f.SetValue(to, Remap(f.GetValue(from), map));

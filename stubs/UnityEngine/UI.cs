@@ -1,7 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events, RectTransform),
 // written for this project: no Unity code. Components keep what the game sets; the EventSystem sends
 // select/deselect events to the handlers on the objects it selects.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
