@@ -71,9 +71,9 @@ public class MapBuildMenu : MonoBehaviour
 
     public void OpenLoadMenu()
     {
-        FindMapFiles();
         NormalMenu.SetActive(false);
         LoadMenu.SetActive(true);
+        FindMapFiles();
         CurrentButtonY = 0;
     }
 

@@ -177,8 +177,8 @@ public class SpeedRunningThings : MonoBehaviour
         }
 
         SelectToOpen.SetActive(false);
-        BuildMenu();
         RunMenu.SetActive(true);
+        BuildMenu();
         RunMenu.GetComponentInChildren<Selectable>().Select();
         // Menu buttons are built only once; later openings reuse them.
         CurrentButtonY = 0;

@@ -55,12 +55,10 @@ public class WareGoal : MonoBehaviour
             }
             else
             {
-                // Find returns null when no SpdRunThings object exists, and GetComponent is then
-                // called on null before the check.
-                var s = GameObject.Find("SpdRunThings").GetComponent<SpeedRunningThings>();
+                var s = GameObject.Find("SpdRunThings");
                 if(s != null)
                 {
-                    s.Finish();
+                    s.GetComponent<SpeedRunningThings>().Finish();
                 }
             }
 

@@ -99,6 +99,7 @@ namespace UnityEngine {
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(r.type) == null) AddComponent(r.type);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Engine.InitSerialized(c);
 			c.gameObject = this;
 			components.Add(c);
 			if (activeInHierarchy) Engine.Awaken(c);
@@ -354,6 +355,7 @@ namespace UnityEngine {
 		internal object waitingOn;
 		internal float resumeAt;
 		internal bool done;
+		int yieldedFrame = -1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
 			this.owner = owner; this.routine = routine;
@@ -364,7 +366,7 @@ namespace UnityEngine {
 		/// <summary>Is this coroutine waiting for the given phase ("update", "fixed", "end")?</summary>
 		internal bool Ready(string phase) {
 			switch (waitingOn) {
-				case null: return phase == "update";
+				case null: return phase == "update" && yieldedFrame != Time.frameCount; // yield null: the next frame
 				case WaitForFixedUpdate _: return phase == "fixed";
 				case WaitForEndOfFrame _: return phase == "end";
 				case WaitForSeconds _: return phase == "update" && Time.time >= resumeAt;
@@ -374,7 +376,7 @@ namespace UnityEngine {
 				case WaitUntil w: return phase == "update" && w.predicate();
 				case WaitWhile w: return phase == "update" && !w.predicate();
 				case CustomYieldInstruction c: return phase == "update" && !c.keepWaiting;
-				default: return phase == "update";
+				default: return phase == "update" && yieldedFrame != Time.frameCount;
 			}
 		}
 
@@ -389,6 +391,7 @@ namespace UnityEngine {
 				object y = top.Current;
 				if (y is IEnumerator nested) { stack.Push(nested); continue; }
 				waitingOn = y;
+				yieldedFrame = Time.frameCount;
 				if (y is WaitForSeconds ws) resumeAt = Time.time + ws.seconds;
 				if (y is WaitForSecondsRealtime wr) resumeAt = Time.unscaledTime + wr.seconds;
 				return;

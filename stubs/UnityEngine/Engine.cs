@@ -114,6 +114,23 @@ namespace UnityEngine {
 			else obj.destroyed = true;
 		}
 
+		/// <summary>As Unity's serializer does, a new component's serialized strings, arrays, lists and
+		/// serializable classes are never null.</summary>
+		internal static void InitSerialized(object c) {
+			for (Type type = c.GetType(); type != null && type.Assembly != typeof(Engine).Assembly; type = type.BaseType)
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsInitOnly || f.GetValue(c) != null || !((f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField)))) continue;
+					Type t = f.FieldType;
+					if (t == typeof(string)) f.SetValue(c, "");
+					else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+					else if (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null) {
+						object n = Activator.CreateInstance(t);
+						f.SetValue(c, n);
+					}
+				}
+		}
+
 		/// <summary>Instantiate: clones a whole hierarchy with its components' serialized fields,
 		/// remapping references that point inside the original hierarchy to the clones.</summary>
 		internal static Object Clone(Object original, Vector3? pos, Quaternion? rot, Transform parent) {
@@ -277,7 +294,7 @@ namespace UnityEngine {
 		internal static void Reset() { dt = 0; time = fixedTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
 	}
 
-	public enum KeyCode { None, Escape, F3, F4, H, L, M }
+	public enum KeyCode { None, Escape, F3, F4, H, L, M, Return }
 
 	public static class Input {
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
