@@ -78,7 +78,12 @@ namespace UnityEngine {
 		public Rigidbody() { bodies.Add(this); }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
-		public bool isKinematic { get; set; }
+		bool kinematic;
+		/// <summary>A body made kinematic loses its velocities, as in Unity.</summary>
+		public bool isKinematic {
+			get => kinematic;
+			set { kinematic = value; if (value) velocity = angularVelocity = Vector3.zero; }
+		}
 		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
