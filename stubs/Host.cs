@@ -17,6 +17,8 @@ namespace StandIns {
 			UnityEngine.Time.Reset();
 			Input.held.Clear(); Input.down.Clear(); Input.mouseHeld.Clear(); Input.mouseDown.Clear();
 			PlayerPrefs.values.Clear();
+			Application.targetFrameRate = -1; Application.isQuitting = false;
+			Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
 			Resources.registered.Clear();
 			SceneManager.Reset();
 			GUI.Drawn.Clear();

@@ -8,11 +8,17 @@ using Xunit;
 
 /// <summary>Objects that most scenes hold, built as the scenes hold them.</summary>
 static class Common {
-	/// <summary>A fresh world with the persistent Control object (GameControl, Braven, FPSDisplay), started.</summary>
-	public static GameControl Control() {
+	/// <summary>A fresh world with the persistent Control object (GameControl, Braven, FPSDisplay), started;
+	/// scene builds what scene 0 holds besides (on each load).</summary>
+	public static GameControl Control(System.Action scene = null) {
 		Host.Reset();
-		Host.AddScene("scene", null);
+		Host.AddScene("scene", scene);
 		Host.LoadScene(0);
+		return ControlObject();
+	}
+
+	/// <summary>Builds and starts the Control object in the current world (a restart once the old one is gone).</summary>
+	public static GameControl ControlObject() {
 		var control = new GameObject("Control") { tag = "Control" };
 		GameControl game = control.AddComponent<GameControl>();
 		control.AddComponent<Braven>();
