@@ -63,12 +63,12 @@ public class LegStepper : MonoBehaviour
         {
             base.StopCoroutine(this.coroutine);
         }
-        this.coroutine = this.Move();
-        base.StartCoroutine(this.coroutine);
         // The next step threshold varies from 0.5x to 2x: with wantStepAtDistance 1 it triggers
         // between 0.5 and 2 units. The duration varies ±20%.
         this.maxDist = this.wantStepAtDistance * UnityEngine.Random.Range(0.5f, 2f);
         this.md = this.moveDuration * UnityEngine.Random.Range(0.8f, 1.2f);
+        this.coroutine = this.Move();
+        base.StartCoroutine(this.coroutine);
         this.MakeSound(this.StepSound, false);
     }
 
@@ -150,7 +150,7 @@ public class LegStepper : MonoBehaviour
             this.legTransform.rotation = Quaternion.Slerp(startRot, b, num2);
             yield return null;
         }
-        while (timeElapsed < this.moveDuration);
+        while (timeElapsed < this.md);
         this.Moving = false;
         this.MakeSound(this.StopSound, false);
         yield break;

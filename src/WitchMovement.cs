@@ -10,8 +10,6 @@ public class WitchMovement : MonoBehaviour
 		this.rewiredPlayer = ReInput.players.GetPlayer(0);
 		this.health = base.GetComponent<Health>();
 		this.XmasPresent.SetActive(false);
-		// This always switches the bot-test input on, which overrides stick input in GetMoveDir.
-		GameControl.control.botTest = true;
 	}
 
 	private void Update()

@@ -65,9 +65,8 @@ namespace boatbuds
                         Vector3 splaspas = SplashPart.transform.position;
                         if (surfacePart)
                         {
-                            // With surfacePart set, the emitter is pinned to world height 0, not
-                            // to SurfaceY.
-                            splaspas.y = 0f;
+                            // With surfacePart set, the emitter is pinned to the water surface.
+                            splaspas.y = SurfaceY;
                         }
                         SplashPart.transform.position = splaspas;
 
