@@ -74,9 +74,8 @@ public class ColoLaser : MonoBehaviour
 
     private void StopLaser()
     {
-        // Stopping snaps back to full scale and the start rotation, and Update then fades it
-        // closed again.
-        base.transform.localScale = Vector3.one;
+        // Stopping closes it (Z scale 0) and turns it back to the start rotation.
+        base.transform.localScale = new Vector3(1f, 1f, 0f);
         this.Lasering = false;
         base.transform.rotation = this.startRot;
     }
