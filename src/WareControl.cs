@@ -205,9 +205,7 @@ public class WareControl : MonoBehaviour
             selectedEvent = TestEvent;
         }
 
-        PV.RPC("RPCStartEvent", RpcTarget.All, selectedEvent);
-        // RPCs sent to All already include the sender, so this direct call runs the start a second
-        // time on the master.
+        PV.RPC("RPCStartEvent", RpcTarget.Others, selectedEvent);
         RPCStartEvent(selectedEvent);
 
         //Find DummyCars
@@ -215,12 +213,10 @@ public class WareControl : MonoBehaviour
 
         //Shuffle Starts
         Transform[] tempStarts = Starts.SpawnPoints;
-        // Random.Range(0, i) with int excludes i, so no element stays in place; this is a
-        // Sattolo-style shuffle, not uniform. It also reorders Starts.SpawnPoints itself, since
-        // the array is not copied.
+        // It reorders Starts.SpawnPoints itself, since the array is not copied.
         for (int i = tempStarts.Length - 1; i > 0; i--)
         {
-            int rnd = Random.Range(0, i);
+            int rnd = Random.Range(0, i + 1);
             var temp = tempStarts[i];
 
             tempStarts[i] = tempStarts[rnd];
@@ -315,7 +311,7 @@ public class WareControl : MonoBehaviour
     private void ShowStats()
     {
         stateTimer = 0f;
-        PV.RPC("RPCShowStats", RpcTarget.All);
+        PV.RPC("RPCShowStats", RpcTarget.Others);
         RPCShowStats();
     }
 
@@ -437,7 +433,7 @@ public class WareControl : MonoBehaviour
         {
             return;
         }
-        PV.RPC("RPCSomeoneWon", RpcTarget.All, winrname);
+        PV.RPC("RPCSomeoneWon", RpcTarget.Others, winrname);
         RPCSomeoneWon(winrname);
     }
 

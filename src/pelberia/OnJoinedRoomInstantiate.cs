@@ -60,10 +60,35 @@ namespace pelberia
 
                 var newScorpio = PhotonNetwork.Instantiate(PrefabToInstantiate.name, pos + randomPos, rot, 0);
 
+                // Hand the copy the local player it mirrors, whichever kind the prefab is.
                 var da = newScorpio.GetComponent<DummyCar>();
-                da.LocalRb = LocalRb;
-                da.LocalCar = LocalCar;
-                LocalCar.Dummy = da;
+                if (da != null)
+                {
+                    da.LocalRb = LocalRb;
+                    da.LocalCar = LocalCar;
+                    LocalCar.Dummy = da;
+                }
+                var od = newScorpio.GetComponent<OnlineDummy>();
+                if (od != null)
+                {
+                    od.LocalPlayerRb = LocalRb;
+                    od.LocalHealth = LocalHealth;
+                    od.MyHealth.LocalHealth = LocalHealth;
+                    LocalHealth.PV = od.PV;
+                    LocalHealth.LocalDummy = od;
+                    LocalHealth.ParentDummy = od;
+                    if (LocalCannon != null)
+                        LocalCannon.Dummy = od;
+                }
+                var dw = newScorpio.GetComponent<DummyWitch>();
+                if (dw != null)
+                {
+                    dw.LocalWitchRb = LocalRb;
+                    LocalWitchMovement.DummyWitch = dw;
+                }
+                var holder = newScorpio.GetComponent<FlagHolder>();
+                if (holder != null && LocalHoldingPoint != null)
+                    holder.FlagHoldingPoint = LocalHoldingPoint;
             }
         }
 

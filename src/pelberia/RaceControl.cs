@@ -118,11 +118,9 @@ namespace pelberia
 
                             DummyCar[] trullar;
 
-                            // With ints, Random.Range excludes the upper bound, so slot i always
-                            // swaps with an earlier slot.
                             for (int i = SpawnPoints.Length - 1; i > 0; i--)
                             {
-                                int ranpar = Random.Range(0, i);
+                                int ranpar = Random.Range(0, i + 1);
                                 Transform temp = SpawnPoints[i];
                                 SpawnPoints[i] = SpawnPoints[ranpar];
                                 SpawnPoints[ranpar] = temp;
