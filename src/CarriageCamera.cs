@@ -83,8 +83,8 @@ public class CarriageCamera : MonoBehaviour
         float camSpeed = 40f + (GameControl.control.mouseSens * 25f);
         transform.Rotate(eulerAngleVelocity * camSpeed * Time.deltaTime, Space.Self);
 
-        // rSpeed resets only while both axes are non-zero, then climbs back toward RotSpeed.
-        if(h!=0 && v != 0)
+        // Any camera input resets rSpeed, which then climbs back toward RotSpeed.
+        if(h!=0 || v != 0)
         {
             rSpeed = 0f;
         }

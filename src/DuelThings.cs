@@ -156,6 +156,8 @@ public class DuelThings : MonoBehaviour
             LocalWitchMove.Rb.isKinematic = false;
             LocalWitchHealth.ResetNoMove();
             DuelMap.SetActive(true);
+            if (PhotonNetwork.IsMasterClient)
+                ShrinkCubes.StartCubes();
         }
 
         if (PhotonNetwork.IsMasterClient == false)
@@ -197,6 +199,7 @@ public class DuelThings : MonoBehaviour
         LocalWitchHealth.ResetNoMove();
         BaseMap.SetActive(true);
         DuelMap.SetActive(false);
+        ShrinkCubes.StopCubes();
         Connect.Disconnect();
         Active = false;
         waitTimer = 2;
