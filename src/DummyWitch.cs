@@ -52,6 +52,7 @@ public class DummyWitch : MonoBehaviour
         Gold = 0;
 
         transform.parent = GameObject.FindGameObjectWithTag("Dummies").transform;
+        table = FindObjectOfType<TableControl>();
 
         if (PV.IsMine)
         {

@@ -61,8 +61,7 @@ public class PawnControl : MonoBehaviour
             // CanRoll is consumed here, so each opening allows a single roll.
             table.CanRoll = false;
 
-            // The int overload excludes its upper bound, so this always gives 1.
-            int i = UnityEngine.Random.Range(1, 2);
+            int i = UnityEngine.Random.Range(1, 3);
             currentDot += i;
             // Passing the last dot counts as a win and sends the pawn back to the start.
             if (currentDot >= table.Dots.Length)

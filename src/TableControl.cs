@@ -188,6 +188,8 @@ public class TableControl : MonoBehaviour
 
         Things.LocalChat((per * 100).ToString("F0") + "%");
         Things.LocalChat(winamt.ToString("F0"));
+        // Once paid out, each player may roll their pawn once.
+        CanRoll = true;
 
         if (Party.WitchMove.DummyWitch == null)
             return;

@@ -103,7 +103,7 @@ namespace pelberia
                             
                             for(int i = SpawnPoints.Length - 1; i > 0; i--)
                             {
-                                int j = Random.Range(0, i);
+                                int j = Random.Range(0, i + 1);
                                 Transform temp = SpawnPoints[i];
                                 SpawnPoints[i] = SpawnPoints[j];
                                 SpawnPoints[j] = temp;
