@@ -7,8 +7,7 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { RequireReceiver }
 	public enum Space { World, Self }
 
 	public class Object {
@@ -17,7 +16,6 @@ namespace UnityEngine {
 		readonly int id = ++nextId;
 		string objName = "";
 		public virtual string name { get => objName; set => objName = value; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().Name + ")";
 		public override bool Equals(object o) => o is Object other ? this == other : o == null && destroyed;
@@ -43,10 +41,8 @@ namespace UnityEngine {
 		}
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, null, null, parent);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, position, rotation, parent);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation, null);
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object {
@@ -81,7 +77,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform => (Transform)components[0];
-		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -111,10 +106,8 @@ namespace UnityEngine {
 		public T[] GetComponents<T>() => transform.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 		public bool CompareTag(string t) => tag == t;
 		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Engine.SendMessage(this, method, value);
-		public void SendMessage(string method, SendMessageOptions options) => Engine.SendMessage(this, method, null);
 
 		public static GameObject Find(string name) {
 			if (name.Contains("/")) {
@@ -141,7 +134,6 @@ namespace UnityEngine {
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
 		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string t) => go.tag == t;
 
 		public T GetComponent<T>() {
 			foreach (Component c in go.components) if (c is T t && !c.destroyed) return t;
@@ -168,7 +160,6 @@ namespace UnityEngine {
 				}
 			return default;
 		}
-		public void SendMessage(string method, object value = null) => Engine.SendMessage(go, method, value);
 	}
 
 	public class Behaviour : Component {
@@ -190,7 +181,6 @@ namespace UnityEngine {
 
 	public class MonoBehaviour : Behaviour {
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal readonly List<(string method, float time, float repeat)> invokes = new List<(string, float, float)>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			var co = new Coroutine(this, routine);
@@ -198,16 +188,8 @@ namespace UnityEngine {
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string method) => StartCoroutine((IEnumerator)Engine.Call(this, method));
-		public void StopCoroutine(Coroutine co) { if (co != null) co.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { foreach (var co in coroutines.ToArray()) if (co.routine == routine) co.Stop(); }
-		public void StopCoroutine(string method) { }
 		public void StopAllCoroutines() { foreach (var co in coroutines.ToArray()) co.Stop(); }
-		public void Invoke(string method, float time) => invokes.Add((method, Time.time + time, -1f));
-		public void InvokeRepeating(string method, float time, float repeat) => invokes.Add((method, Time.time + time, repeat));
-		public void CancelInvoke() => invokes.Clear();
-		public void CancelInvoke(string method) => invokes.RemoveAll(i => i.method == method);
-		public bool IsInvoking(string method) => invokes.Any(i => i.method == method);
 		public static void print(object message) => Debug.Log(message);
 	}
 
@@ -262,38 +244,13 @@ namespace UnityEngine {
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
-		public Vector3 InverseTransformVector(Vector3 v) => Div(Quaternion.Inverse(rotation) * v, lossyScale);
 
-		public void Translate(Vector3 t) => Translate(t, Space.Self);
 		public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Translate(Vector3 t, Transform relativeTo) => position += relativeTo == null ? t : relativeTo.TransformDirection(t);
 		public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
 		public void Rotate(Vector3 euler, Space space) {
 			Quaternion q = Quaternion.Euler(euler);
 			if (space == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Rotate(float x, float y, float z, Space space) => Rotate(new Vector3(x, y, z), space);
-		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-		public void Rotate(Vector3 axis, float angle, Space space) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (space == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
-		public void LookAt(Vector3 target, Vector3 worldUp) {
-			Vector3 d = target - position;
-			if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp);
 		}
 
 		public Transform Find(string n) {
@@ -304,19 +261,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public bool IsChildOf(Transform p) {
-			for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
-			return false;
-		}
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
-		public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-		public void SetSiblingIndex(int i) {
-			if (parentT == null) return;
-			parentT.children.Remove(this);
-			parentT.children.Insert(Math.Min(i, parentT.children.Count), this);
-		}
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 	}
 
 	public class YieldInstruction { }
@@ -333,18 +277,8 @@ namespace UnityEngine {
 	}
 	public class WaitForFixedUpdate : YieldInstruction { }
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitUntil : YieldInstruction {
-		internal Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-	}
-	public class WaitWhile : YieldInstruction {
-		internal Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-	}
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0f;
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>A running coroutine; resumed by the engine at the point its last yield asks for.</summary>
@@ -373,8 +307,6 @@ namespace UnityEngine {
 				case WaitForSecondsRealtime _: return phase == "update" && Time.unscaledTime >= resumeAt;
 				case Coroutine c: return phase == "update" && c.done;
 				case AsyncOperation a: return phase == "update" && a.isDone;
-				case WaitUntil w: return phase == "update" && w.predicate();
-				case WaitWhile w: return phase == "update" && !w.predicate();
 				case CustomYieldInstruction c: return phase == "update" && !c.keepWaiting;
 				default: return phase == "update" && yieldedFrame != Time.frameCount;
 			}
@@ -401,9 +333,6 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute {
 		internal readonly Type type;
 		public RequireComponent(Type t) { type = t; }
@@ -414,9 +343,5 @@ namespace UnityEngine {
 		public static void Log(object message) => Lines.Add(message?.ToString());
 		public static void LogWarning(object message) => Lines.Add(message?.ToString());
 		public static void LogError(object message) => Lines.Add(message?.ToString());
-		public static void DrawRay(Vector3 a, Vector3 b) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 	}
 }

@@ -221,7 +221,6 @@ namespace UnityEngine {
 			StartPending();
 			Photon.Pun.PhotonNetwork.Dispatch();
 			foreach (Behaviour b in Live()) if (Alive(b)) Call(b, "Update");
-			Invokes();
 			Resume("update");
 			foreach (Behaviour b in Live()) if (Alive(b)) Call(b, "LateUpdate");
 			GUI.Drawn.Clear();
@@ -245,16 +244,6 @@ namespace UnityEngine {
 				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
 					foreach (Coroutine co in mb.coroutines.ToList())
 						if (!co.done && !mb.destroyed && go.activeInHierarchy && co.Ready(phase)) co.Step();
-		}
-		static void Invokes() {
-			foreach (Behaviour b in Live())
-				if (b is MonoBehaviour mb && Alive(mb))
-					foreach (var inv in mb.invokes.ToList())
-						if (Time.time >= inv.time) {
-							mb.invokes.Remove(inv);
-							if (inv.repeat >= 0) mb.invokes.Add((inv.method, inv.time + Math.Max(inv.repeat, 1e-4f), inv.repeat));
-							Call(mb, inv.method);
-						}
 		}
 		internal static void EndOfFrame() {
 			foreach (var d in pendingDestroy.ToList())
@@ -287,9 +276,6 @@ namespace UnityEngine {
 		public static float fixedTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time;
-		public static float smoothDeltaTime => dt;
 		public static int frameCount { get; internal set; }
 		internal static void Reset() { dt = 0; time = fixedTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
 	}
@@ -301,13 +287,11 @@ namespace UnityEngine {
 		internal static readonly HashSet<int> mouseHeld = new HashSet<int>(), mouseDown = new HashSet<int>();
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-		public static bool GetKey(KeyCode k) => held.Contains(k);
 		public static bool GetMouseButtonDown(int b) => mouseDown.Contains(b);
-		public static bool GetMouseButton(int b) => mouseHeld.Contains(b);
 		internal static void EndFrame() { down.Clear(); mouseDown.Clear(); }
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 	public static class Cursor {
 		public static CursorLockMode lockState { get; set; }
 		public static bool visible { get; set; } = true;
@@ -324,12 +308,6 @@ namespace UnityEngine {
 		internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public static void SetInt(string key, int v) => values[key] = v;
 		public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out object v) ? (int)v : def;
-		public static void SetFloat(string key, float v) => values[key] = v;
-		public static float GetFloat(string key, float def = 0) => values.TryGetValue(key, out object v) ? (float)v : def;
-		public static void SetString(string key, string v) => values[key] = v;
-		public static string GetString(string key, string def = "") => values.TryGetValue(key, out object v) ? (string)v : def;
-		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void Save() { }
 	}
 
 	public static class JsonUtility {
@@ -350,7 +328,6 @@ namespace UnityEngine {
 		public TextAsset() { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; set; } = "";
-		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
 	}
 
 	public static class Resources {
@@ -364,22 +341,18 @@ namespace UnityEngine.SceneManagement {
 	public struct Scene {
 		public int buildIndex { get; internal set; }
 		public string name { get; internal set; }
-		public bool IsValid() => name != null;
 	}
-	public enum LoadSceneMode { Single, Additive }
 
 	public static class SceneManager {
 		internal static readonly List<(string name, Action build)> buildList = new List<(string, Action)>();
 		static Scene active = new Scene { buildIndex = 0, name = "" };
 		public static Scene GetActiveScene() => active;
 		public static void LoadScene(int index) => Engine.pendingSceneLoad = () => Load(index);
-		public static void LoadScene(string name) => LoadScene(buildList.FindIndex(s => s.name == name));
 		public static AsyncOperation LoadSceneAsync(int index) {
 			var op = new AsyncOperation();
 			Engine.pendingSceneLoad = () => { Load(index); op.isDone = true; };
 			return op;
 		}
-		public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(buildList.FindIndex(s => s.name == name));
 		/// <summary>Destroys what is not DontDestroyOnLoad and builds the scene at that index.</summary>
 		internal static void Load(int index) {
 			if (index < 0 || index >= buildList.Count) throw new ArgumentException("Scene index " + index + " is not in the build list.");

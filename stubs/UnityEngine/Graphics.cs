@@ -42,17 +42,11 @@ namespace UnityEngine {
 	public class Shader : Object {
 		static readonly Dictionary<string, Vector4> globalVectors = new Dictionary<string, Vector4>();
 		public static void SetGlobalVector(string name, Vector4 value) => globalVectors[name] = value;
-		public static Vector4 GetGlobalVector(string name) => globalVectors.TryGetValue(name, out Vector4 v) ? v : default;
 		internal static void Reset() => globalVectors.Clear();
 	}
 
-	public class Texture : Object {
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
-	}
-	public class Texture2D : Texture {
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture : Object { }
+	public class Texture2D : Texture { }
 
 	public class Renderer : Component {
 		public bool enabled { get; set; } = true;
@@ -64,16 +58,13 @@ namespace UnityEngine {
 		public bool emitting { get; set; } = true;
 		public float time { get; set; } = 5f;
 		public void AddPosition(Vector3 position) => positions.Add(position);
-		public int positionCount => positions.Count;
 	}
 
 	public class Cloth : Component {
 		public bool enabled { get; set; } = true;
 	}
 
-	public class TextMesh : Component {
-		public string text { get; set; } = "";
-	}
+	public class TextMesh : Component { }
 
 	public class ParticleSystem : Component {
 		bool emissionEnabled = true;
@@ -94,7 +85,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, Windowed }
 
 	public static class Screen {
 		static bool full;

@@ -10,14 +10,13 @@ namespace UnityEngine {
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 	[Flags]
 	public enum RigidbodyConstraints {
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
+		None = 0,
+		FreezeRotationZ = 64
 	}
-	public enum ConfigurableJointMotion { Locked, Limited, Free }
+	public enum ConfigurableJointMotion { Locked, Free }
 
 	public struct LayerMask {
 		int mask;
-		public int value { get => mask; set => mask = value; }
 		public static implicit operator int(LayerMask m) => m.mask;
 		public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
 
@@ -33,11 +32,6 @@ namespace UnityEngine {
 			if (names.TryGetValue(layerName, out int layer)) return layer;
 			for (layer = 8; layer < 32 && names.ContainsValue(layer); layer++) { }
 			return layer < 32 ? names[layerName] = layer : -1;
-		}
-		public static int GetMask(params string[] layerNames) {
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
 		}
 	}
 
@@ -66,9 +60,6 @@ namespace UnityEngine {
 		public Collider collider { get; }
 		public Vector3 relativeVelocity { get; }
 		public ContactPoint[] contacts { get; }
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public class Rigidbody : Component {
@@ -304,14 +295,6 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>Seen by the queries as a unit box scaled by the transform.</summary>
-	public class MeshCollider : Collider {
-		internal override bool GetShape(out Shape s) {
-			s = Shape.Box(transform.position, transform.rotation, Abs(transform.lossyScale) * 0.5f);
-			return true;
-		}
-	}
-
 	public class SphereCollider : Collider {
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
@@ -358,7 +341,6 @@ namespace UnityEngine {
 		public float suspensionDistance { get; set; } = 0.3f;
 		internal float spin, spinRate;
 		public bool isGrounded => GetGroundHit(out _);
-		public float rpm => spinRate * 60f / (2f * Mathf.PI);
 		Quaternion Steered => transform.rotation * Quaternion.Euler(0, steerAngle, 0);
 
 		public bool GetGroundHit(out WheelHit hit) {
@@ -492,18 +474,6 @@ namespace UnityEngine {
 		public bool enabled { get; set; } = true;
 		/// <summary>World centre, half size and angle (degrees) of the collider's rectangle; false if it has none.</summary>
 		internal virtual bool GetRect(out Vector2 center, out Vector2 half, out float angle) { center = half = Vector2.zero; angle = 0; return false; }
-	}
-
-	public class BoxCollider2D : Collider2D {
-		public Vector2 offset { get; set; }
-		public Vector2 size { get; set; } = Vector2.one;
-		internal override bool GetRect(out Vector2 center, out Vector2 half, out float angle) {
-			Vector3 sc = transform.lossyScale;
-			center = transform.TransformPoint(offset);
-			half = new Vector2(Math.Abs(size.x * sc.x), Math.Abs(size.y * sc.y)) * 0.5f;
-			angle = transform.eulerAngles.z;
-			return true;
-		}
 	}
 
 	public static class Physics2D {

@@ -131,7 +131,6 @@ namespace UnityEngine.UI {
 		bool whole;
 
 		public SliderEvent onValueChanged => changed;
-		public float minValue { get => min; set { if (min != value) { min = value; Set(current); } } }
 		public float maxValue { get => max; set { if (max != value) { max = value; Set(current); } } }
 		public bool wholeNumbers { get => whole; set { if (whole != value) { whole = value; Set(current); } } }
 		// Clamped to [minValue, maxValue] and rounded when wholeNumbers; onValueChanged fires only on a change.
