@@ -1,3 +1,4 @@
+using pelberia;
 using StandIns;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -27,5 +28,14 @@ static class Common {
 		game.sparklingMenu = Host.Prefab("SparklingMenu");
 		Host.Frame();
 		return game;
+	}
+
+	/// <summary>The room chat (tagged "Chat") under the Control object, and Online beside GameControl.</summary>
+	public static RoomChat Chat(GameControl game) {
+		var chat = new GameObject("Chat") { tag = "Chat" };
+		chat.transform.SetParent(game.transform);
+		RoomChat roomChat = chat.AddComponent<RoomChat>();
+		game.gameObject.AddComponent<Online>().BrainCheat = new GameObject("BrainCheat");
+		return roomChat;
 	}
 }

@@ -10,10 +10,7 @@ public class MapBuilderTests {
 	// CarCamera and BuildCamera, the builder with its piece prefab, and the build cursor.
 	static MapBuildControls BuildScene() {
 		GameControl game = Common.Control();
-		var chat = new GameObject("Chat") { tag = "Chat" };
-		chat.transform.SetParent(game.transform);
-		chat.AddComponent<RoomChat>();
-		game.gameObject.AddComponent<Online>().BrainCheat = new GameObject("BrainCheat");
+		Common.Chat(game);
 		int layer = LayerMask.NameToLayer("Build");
 
 		var car = new GameObject("Car");

@@ -18,10 +18,7 @@ public class MapSaveTests {
 	// The Control object with its chat, and the map-building scene's builder and build menu.
 	static MapBuildMenu BuildScene() {
 		GameControl game = Common.Control();
-		var chat = new GameObject("Chat") { tag = "Chat" };
-		chat.transform.SetParent(game.transform);
-		chat.AddComponent<RoomChat>();
-		game.gameObject.AddComponent<Online>().BrainCheat = new GameObject("BrainCheat");
+		RoomChat chat = Common.Chat(game);
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
 		GameObject piece = Host.Prefab("MapPiece");
@@ -46,7 +43,7 @@ public class MapSaveTests {
 		menu.LoadMenu = Child(menuGo, "Load");
 		menu.LoadMenuContent = Child(menu.LoadMenu, "Content");
 		menu.ScrollContentRect = menu.LoadMenuContent.AddComponent<RectTransform>();
-		(menu.MapSaveLoad, menu.MapBuilder, menu.LoadButtonPrefab, menu.Chat) = (saveLoad, builder, button, chat.GetComponent<RoomChat>());
+		(menu.MapSaveLoad, menu.MapBuilder, menu.LoadButtonPrefab, menu.Chat) = (saveLoad, builder, button, chat);
 		Host.Frame();
 		return menu;
 	}

@@ -14,10 +14,7 @@ public class SpeedRunTests {
 		GameControl game = Common.Control();
 		Host.AddScene("runnerscene", null);
 		Host.LoadScene(1);
-		var chat = new GameObject("Chat") { tag = "Chat" };
-		chat.transform.SetParent(game.transform);
-		chat.AddComponent<RoomChat>();
-		game.gameObject.AddComponent<Online>().BrainCheat = new GameObject("BrainCheat");
+		Common.Chat(game);
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
 		GameObject piece = Host.Prefab("MapPiece");
