@@ -15,7 +15,7 @@ namespace StandIns {
 		public static void Reset() {
 			Engine.Reset();
 			UnityEngine.Time.Reset();
-			Input.held.Clear(); Input.down.Clear(); Input.mouseHeld.Clear(); Input.mouseDown.Clear();
+			Input.held.Clear(); Input.down.Clear(); Input.mouseDown.Clear();
 			PlayerPrefs.values.Clear();
 			Application.targetFrameRate = -1; Application.isQuitting = false;
 			Cursor.lockState = CursorLockMode.None; Cursor.visible = true;
@@ -52,7 +52,7 @@ namespace StandIns {
 		public static void ReleaseKey(KeyCode k) => Input.held.Remove(k);
 		public static void Click(int button, Vector3 at) {
 			Input.mousePosition = at;
-			Input.mouseHeld.Add(button); Input.mouseDown.Add(button);
+			Input.mouseDown.Add(button);
 		}
 
 		/// <summary>Sends a trigger message (OnTriggerEnter, OnTriggerStay, OnTriggerExit) as the physics engine would.</summary>

@@ -284,7 +284,7 @@ namespace UnityEngine {
 
 	public static class Input {
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
-		internal static readonly HashSet<int> mouseHeld = new HashSet<int>(), mouseDown = new HashSet<int>();
+		internal static readonly HashSet<int> mouseDown = new HashSet<int>();
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetKeyDown(KeyCode k) => down.Contains(k);
 		public static bool GetMouseButtonDown(int b) => mouseDown.Contains(b);
