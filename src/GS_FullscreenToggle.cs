@@ -24,15 +24,11 @@ public class GS_FullscreenToggle : GS_SliderBase
             if (Screen.fullScreen == false)
             {
                 PlayerPrefs.SetInt("UnitySelectMonitor", 0);
-                // Fullscreen always uses the first display, at its native size times
-                // resolutionScale.
+                // Fullscreen always uses the first display, at its native size.
                 Display displayFullscreen = Display.displays[0];
                 int width = displayFullscreen.systemWidth;
                 int height = displayFullscreen.systemHeight;
-                float scale = GameControl.control.resolutionScale;
-                float actualw = width * scale;
-                float actualh = height * scale;
-                Screen.SetResolution(Mathf.RoundToInt(actualw), Mathf.RoundToInt(actualh), true);
+                Screen.SetResolution(width, height, true);
             }
         }
         else

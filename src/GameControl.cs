@@ -310,6 +310,7 @@ public class GameControl : MonoBehaviour {
 		data.cameraSmooth = cameraSmooth;
 		data.shadowLevel = shadowLevel;
 		data.SelectedRegion = SelectedRegion;
+		data.cannonAltRot = cannonAltRot;
 
 		StreamWriter writer = new StreamWriter(file);
 		writer.Write(JsonUtility.ToJson(data));
@@ -349,6 +350,7 @@ public class GameControl : MonoBehaviour {
 			cameraSmooth = data.cameraSmooth;
 			shadowLevel = data.shadowLevel;
 			SelectedRegion = data.SelectedRegion;
+			cannonAltRot = data.cannonAltRot;
 
 		} else {
 			DefaultSettings();
@@ -442,6 +444,7 @@ class PlayerData {
 	public bool cameraSmooth;
 	public int shadowLevel;
 	public int SelectedRegion;
+	public int cannonAltRot;
 
 	public int gold;
 	public string playerName;

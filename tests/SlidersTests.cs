@@ -28,7 +28,7 @@ public class SlidersTests {
 		Host.SetDisplays((1920, 1080), (2560, 1440));
 		new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
 		(c.masterVol, c.soundVol, c.musicVol, c.maxFPS, c.MSAA, c.shadowLevel, c.SelectedRegion) = (0.3f, 0.5f, 0.4f, 90, 1, 2, 3);
-		(c.resolutionScale, c.mouseSens, c.goodVibrations, c.jukeBox, c.cannonAltRot) = (1, 6, 0.5f, 2, 1);
+		(c.resolutionScale, c.mouseSens, c.goodVibrations, c.jukeBox, c.cannonAltRot) = (2, 6, 0.5f, 2, 1);
 		var asset = (LightweightRenderPipelineAsset)GraphicsSettings.renderPipelineAsset;
 		new GameObject("Settings").AddComponent<GS_ActivateSettings>();
 		GS_SliderBase display = null, fov = null;
@@ -46,7 +46,7 @@ public class SlidersTests {
 			(Make<GS_FullscreenToggle>(1), 0, "0", 1, () => Screen.fullScreen && Screen.width == 1920),
 			(display = Make<GS_DisplaySelection>(1), 0, "1280x720", 1,
 				() => PlayerPrefs.GetInt("UnitySelectMonitor") == 1 && Screen.fullScreen && Label(display) == "2560x1440"),
-			(Make<GS_ResolutionScale>(4), 1, "1", 4, () => c.resolutionScale == 4 && Screen.fullScreenMode == FullScreenMode.FullScreenWindow && Screen.width == 1920),
+			(Make<GS_ResolutionScale>(4), 2, "2", 4, () => c.resolutionScale == 4 && Screen.fullScreenMode == FullScreenMode.FullScreenWindow && Screen.width == 1920),
 			(Make<GS_VsyncToggle>(2), 1, "1", 0, () => QualitySettings.vSyncCount == 0),
 			(Make<GS_TextureQuality>(3), 0, "0", 1, () => QualitySettings.masterTextureLimit == 2),
 			(Make<GS_CameraSmooth>(1), 1, "1", 0, () => !c.cameraSmooth),
@@ -69,5 +69,9 @@ public class SlidersTests {
 			Host.Frames(4);
 			Assert.True(row.written(), row.s.GetType().Name);
 		}
+		c.SaveSettings();
+		c.cannonAltRot = 1;
+		c.LoadSettings();
+		Assert.Equal(0, c.cannonAltRot);
 	}
 }
