@@ -11,6 +11,12 @@ public class PooledObject : MonoBehaviour
     {
         gameObject.SetActive(false);
     }
+
+    // A pooled effect whose particle system stops with the Callback action returns once it has played.
+    private void OnParticleSystemStopped()
+    {
+        ReturnToPool();
+    }
 }
 
 /// <summary>

@@ -471,9 +471,9 @@ public class SwordThings : MonoBehaviour
 		// Stun is 0.25 s plus a quarter of swing time, minus a quarter of charge: AttackTimer 0.2
 		// and force 0.5 gives 0.175 s.
 		weap.StunTimer = 0.25f + (AttackTimer * 0.25f) - (attackForce * 0.25f);
-		CurrentState = State.Block;
 		AttackTimer = 0;
 		StopSwinging();
+		CurrentState = State.Block;
 		
 		if(witchMove.PlayerControl == true)
 		{

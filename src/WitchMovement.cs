@@ -44,8 +44,8 @@ public class WitchMovement : MonoBehaviour
 		this.GroundThings();
 		this.DragThings();
 		// PlayerControl is false for non-player copies, which still update ground and drag state
-		// but read no input.
-		if (!this.PlayerControl || this.Weap.StunTimer > 0f)
+		// but read no input; nor does the player while the settings menu is open.
+		if (!this.PlayerControl || this.Weap.StunTimer > 0f || GameControl.control.noMove)
 		{
 			return;
 		}

@@ -216,7 +216,7 @@ public class Spellbook : MonoBehaviour
     {
         foreach (FloatingOrb f in FloatingOrbs)
         {
-            Destroy(f);
+            Destroy(f.gameObject);
         }
     }
 

@@ -131,6 +131,11 @@ public class SpellsTests {
 		Assert.Equal(before + 0.5f, hp.HitPoints);
 		Assert.Equal(2.5f, her.HitPoints);
 		Assert.True(hay.NotBurnt.activeSelf && !hay.Burnt.activeSelf);
+
+		// Her orbs go with her.
+		Object.Destroy(w.gameObject);
+		WitchMovementTests.Run(0.1f);
+		Assert.True(GameObject.Find("Orb0") == null);
 	}
 
 	[Fact]

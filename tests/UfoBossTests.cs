@@ -120,6 +120,8 @@ public class UfoBossTests {
 	public void PoolPerPrefabRestartsReusedBulletsAndDropsDestroyedOnes() {
 		Common.Control();
 		GameObject flash = Host.Prefab("Flash"), pop = Host.Prefab("Pop");
+		ParticleSystem.MainModule main = flash.AddComponent<ParticleSystem>().main;
+		(main.loop, main.duration, main.stopAction) = (false, 0.5f, ParticleSystemStopAction.Callback); // returns once played
 		GameObject stream = Stream(1, flash.AddComponent<PooledObject>(), pop.AddComponent<PooledObject>());
 		Object.Instantiate(stream, Vector3.zero, Quaternion.identity);
 		Host.Run(0.3f);
@@ -138,7 +140,7 @@ public class UfoBossTests {
 		Host.Run(0.1f);
 		Bullet[] again = Object.FindObjectsOfType<Bullet>();
 		Assert.Equal(bullets.OrderBy(b => b.GetInstanceID()), again.OrderBy(b => b.GetInstanceID())); // the returned ones, not a flash or a pop
-		Assert.Equal(4, Object.FindObjectsOfType<PooledObject>().Count(p => p.name == "Flash(Clone)"));
+		Assert.Equal(2, Object.FindObjectsOfType<PooledObject>().Count(p => p.name == "Flash(Clone)")); // the flashes came back and are reused
 
 		Host.Run(2f);
 		Host.LoadScene(0); // the scene's pooled instances are gone: new ones are made

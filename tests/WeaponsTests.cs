@@ -101,6 +101,7 @@ public class WeaponsTests {
 		Assert.True(incoming.Velocity.z > 0f, "parried: " + incoming.Velocity);
 		Assert.Equal(new Vector3(0, 0, 0.55f), pong.Velocity);
 		Assert.True(w.Weap.StunTimer > 0f && w.Rb.velocity.z < 0f, "stunned and knocked back: " + w.Rb.velocity);
+		Assert.Equal(SwordThings.State.Block, w.Sword.CurrentState);
 		Assert.Contains(Host.PhotonSentRpcs, r => r.Method == "RPCBallHit" && r.Target == RpcTarget.Others);
 
 		// With no swing left, a release does nothing.

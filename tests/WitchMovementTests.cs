@@ -210,9 +210,18 @@ public class WitchMovementTests {
 
 		Host.SetAxis("Vertical", 1f);
 		Run(1f, w);
-		Host.SetAxis("Vertical", 0f);
 		Assert.True(w.transform.position.x > 2f, "pushed forward of the camera: " + w.transform.position);
 		Assert.Equal(0f, w.transform.position.z, 3);
+
+		// With the settings menu open she takes no input: she stops and does not jump.
+		GameControl.control.noMove = true;
+		float x = w.transform.position.x;
+		Host.SetButton("Jump", true);
+		Run(1f, w);
+		Host.SetButton("Jump", false);
+		Host.SetAxis("Vertical", 0f);
+		GameControl.control.noMove = false;
+		Assert.True(w.transform.position.x - x < 3f && w.transform.position.y < 0.6f, "menu open: " + w.transform.position);
 
 		Host.SetButton("Jump", true);
 		Run(0.3f, w);

@@ -66,10 +66,34 @@ namespace UnityEngine {
 
 	public class TextMesh : Component { }
 
-	public class ParticleSystem : Component {
+	/// <summary>Plays from the start each time its object is enabled; unless it loops, it stops after its
+	/// duration, and with the Callback stop action sends OnParticleSystemStopped to its object's scripts.
+	/// A Behaviour here only so that the frame loop runs it.</summary>
+	public class ParticleSystem : Behaviour {
 		bool emissionEnabled = true;
 		float rate = 10f;
+		bool loop = true, playing;
+		float duration = 5f, played;
+		ParticleSystemStopAction stopAction;
 		public EmissionModule emission => new EmissionModule(this);
+		public MainModule main => new MainModule(this);
+
+		void OnEnable() => (playing, played) = (true, 0f);
+		void Update() {
+			if (!playing || loop) return;
+			played += Time.deltaTime;
+			if (played < duration) return;
+			playing = false;
+			if (stopAction == ParticleSystemStopAction.Callback) gameObject.SendMessage("OnParticleSystemStopped");
+		}
+
+		public struct MainModule {
+			readonly ParticleSystem system;
+			internal MainModule(ParticleSystem system) { this.system = system; }
+			public float duration { get => system.duration; set => system.duration = value; }
+			public bool loop { get => system.loop; set => system.loop = value; }
+			public ParticleSystemStopAction stopAction { get => system.stopAction; set => system.stopAction = value; }
+		}
 
 		/// <summary>A view on the owning system: setters write through to it, as in Unity.</summary>
 		public struct EmissionModule {
@@ -84,6 +108,8 @@ namespace UnityEngine {
 			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 		}
 	}
+
+	public enum ParticleSystemStopAction { None, Callback }
 
 	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, Windowed }
 
