@@ -110,7 +110,10 @@ public class DuelThings : MonoBehaviour
         aloneRejoinTimer -= Time.deltaTime;
         if (aloneRejoinTimer < 0)
         {
+            // Connect skips the level it is already in, so the level is forgotten to leave this room.
+            Connect.LevelName = "";
             StartDuelThings(false);
+            return;
         }
 
         // The room is closed to newcomers before the start is broadcast, keeping the duel to the

@@ -68,7 +68,7 @@ public class PawnControl : MonoBehaviour
             {
                 currentDot = 0;
                 ////  WINNER
-                table.Winner(2, "winnr");
+                table.Winner(2, PV.Owner.NickName);
             }
 
             PV.RPC(nameof(RPCSyncCurrentDot), RpcTarget.Others, currentDot);

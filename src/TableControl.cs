@@ -37,6 +37,8 @@ public class TableControl : MonoBehaviour
         }
 
         canBet = true;
+        // A roll left unused at the last table closes: each table starts with betting only.
+        CanRoll = false;
         APot = 0;
         BPot = 0;
         PlayerAPot = 0;

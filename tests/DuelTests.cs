@@ -119,6 +119,18 @@ public class DuelTests {
 	}
 
 	[Fact]
+	public void LoneMasterLeavesAndJoinsAnotherDuelRoom() {
+		Arena a = Build();
+		Host.Trigger(a.Portal, a.Witch.GetComponent<Collider>());
+		WitchMovementTests.Run(1f, a.Witch);
+		Assert.True(PhotonNetwork.IsMasterClient);
+		Host.PhotonOpenRoom("other duel", new ExitGames.Client.Photon.Hashtable { { "Level", "duel" } }, 7);
+		WitchMovementTests.Run(30f, a.Witch);
+		Assert.Equal("other duel", PhotonNetwork.CurrentRoom.Name);
+		Assert.Equal("WAITING", a.Duel.StateText.text);
+	}
+
+	[Fact]
 	public void DeathLosesAndStopsTheFloor() {
 		Arena a = Build();
 		Begin(a);

@@ -186,8 +186,9 @@ public class PartyTests {
 		Run(b.Party.ClockTimer + 2.3f, b);
 		Press("Jump", b);
 		Assert.Equal(PartyControl.State.Winner, b.Party.CurrentState);
-		Assert.StartsWith("winnrwinnr", b.Party.WinnerText.text);
-		Assert.Equal(new[] { "2", "winnr" }, Chat().TakeLast(2));
+		string name = GameControl.control.playerName;
+		Assert.StartsWith(name + name, b.Party.WinnerText.text);
+		Assert.Equal(new[] { "2", name }, Chat().TakeLast(2));
 		Assert.Equal(0, Dot(b));
 		Assert.Contains(Host.PhotonSentRpcs, s => s.Method == "RPCWinner" && s.Target == RpcTarget.Others);
 		// 5 s later: back to waiting, the camera free, the games hidden.
@@ -202,5 +203,11 @@ public class PartyTests {
 		Assert.Equal(0, b.Party.loadedGame);
 		Assert.True(b.Games.Games[0].activeSelf);
 		Assert.False(b.Games.Games[1].activeSelf);
+
+		// That table's roll went unused: at the next table "Jump" only bets.
+		RunUntil(PartyControl.State.Table, b);
+		Press("Jump", b);
+		Assert.Equal(250f, b.Table.PlayerAPot);
+		Assert.Equal(PartyControl.State.Table, b.Party.CurrentState);
 	}
 }
