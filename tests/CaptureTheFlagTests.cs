@@ -104,6 +104,7 @@ public class CaptureTheFlagTests {
 		Assert.Equal(1, teams.Count(t => t.Red && !t.Blue));
 		Assert.Equal(1, teams.Count(t => t.Blue && !t.Red));
 		Assert.Equal(2, Host.PhotonSentRpcs.Count(s => s.Method == "RPCMove"));
+		Assert.Contains(Host.PhotonSentRpcs, s => s.Method == "RPCRespawn");  // moved: respawned at the new side
 		Host.Frame();
 		Team red = teams.First(t => t.Red);
 		Assert.True(red.RedFlag.activeSelf && !red.BlueFlag.activeSelf);
@@ -127,6 +128,10 @@ public class CaptureTheFlagTests {
 		Host.Frame();
 		Assert.Same(mine.GetComponent<FlagHolder>(), f.Ctf.ActiveFlagCarrier);
 		Assert.Equal("0", f.Ctf.BlueText.text);
+		f.Arena.Health.RecieveDamage(10f, "Rival", null, false);  // dying while carrying drops it
+		Host.Frame();
+		Assert.Null(f.Ctf.ActiveFlagCarrier);
+		Assert.Contains(Host.PhotonSentRpcs, s => s.Method == "RPCDroppedFlag");
 
 		// Four players: always two a side, and not always the same two; the bases keep their sides.
 		foreach (string n in new[] { "C", "D" })

@@ -116,7 +116,7 @@ public class DemonStreakTests {
 		od.NotLocalHorseRb = remote[0];
 		remote[0].gameObject.AddComponent<LeadingHorse>().Rb = remote[0];
 		remote[0].GetComponent<LeadingHorse>().DisableThese = new Collider[0];
-		Cannon(remote[3].transform, remote[3]);
+		Cannon(remote[3].transform, remote[3]).gameObject.AddComponent<PhotonView>();
 		od.Carriage = remote[3].transform;
 		od.MyHealth = Health(p, remote);
 		od.MyHealth.PV = od.PV;
@@ -168,6 +168,8 @@ public class DemonStreakTests {
 		Assert.True(a.Cannon.Aiming);
 		Press("Fire");
 		Assert.False(a.Cannon.Aiming);
+		PhotonView shot = Host.PhotonSentRpcs.Single(s => s.Method == "RPCCannonShot").View;  // played by the copy's remote cannon elsewhere
+		Assert.Same(mine.NotLocalThings.GetComponentInChildren<CarriageCannon>(true), shot.GetComponent<CarriageCannon>());
 		Host.Run(1f);
 		Assert.True(rival.MyHealth.HealthBar.localScale.x < 0.95f);
 		Assert.Contains(Host.PhotonSentRpcs, s => s.View == rival.PV && s.Method == "RPCRecieveDamage" && (string)s.Args[1] == "Me");

@@ -100,6 +100,11 @@ public class OnlineTests {
 		od.Ping.photonView = od.PV;
 		od.NotLocalThings = new GameObject("NotLocalThings");
 		od.NotLocalThings.transform.SetParent(prefab.transform);
+		var remoteCannon = new GameObject("RemoteCannon");  // the remote cannon, on its own view
+		remoteCannon.SetActive(false);
+		remoteCannon.transform.SetParent(od.NotLocalThings.transform);
+		remoteCannon.AddComponent<CarriageCannon>();
+		remoteCannon.AddComponent<PhotonView>();
 		od.MyHealth = prefab.AddComponent<DemonHealth>();
 		od.MyHealth.PV = od.PV;
 		od.MyHealth.HealthBar = od.NotLocalThings.transform;

@@ -78,7 +78,11 @@ namespace pelberia
                     LocalHealth.LocalDummy = od;
                     LocalHealth.ParentDummy = od;
                     if (LocalCannon != null)
+                    {
                         LocalCannon.Dummy = od;
+                        // Shots go through the copy's remote cannon, which plays them on the other clients.
+                        LocalCannon.photonView = od.NotLocalThings.GetComponentInChildren<CarriageCannon>(true).GetComponent<PhotonView>();
+                    }
                 }
                 var dw = newScorpio.GetComponent<DummyWitch>();
                 if (dw != null)
@@ -89,6 +93,11 @@ namespace pelberia
                 var holder = newScorpio.GetComponent<FlagHolder>();
                 if (holder != null && LocalHoldingPoint != null)
                     holder.FlagHoldingPoint = LocalHoldingPoint;
+                if (holder != null && LocalHealth != null)
+                    LocalHealth.LocalHolder = holder;
+                var team = newScorpio.GetComponent<Team>();
+                if (team != null)
+                    team.LocalHealth = LocalHealth;
             }
         }
 
