@@ -41,12 +41,13 @@ public class DummyCar : MonoBehaviour
             SyncScore();
     }
 
-    // A new round: no finish yet, and the local car is placed at its start, able to park again,
+    // A new round: no finish yet nor new ware points, and the local car is placed at its start, able to park again,
     // and held (kinematic) until the countdown releases it.
     [PunRPC]
     public void Respawn(Vector3 pos, Quaternion rot)
     {
         Score = 9999;
+        NewWarePoints = 0;
         if (!PV.IsMine || LocalRb == null)
             return;
 

@@ -75,6 +75,15 @@ public class BattleRoyaleTests {
 	}
 
 	[Fact]
+	public void APlayerWhoseNameIsTakenIsToldApart() {
+		DemonStreakTests.Build();
+		for (int i = 0; i < 500 && !PhotonNetwork.InRoom; i++) Host.Frame();
+		Host.PhotonInstantiateAs(Host.PhotonAddPlayer("Me"), "HorseDummy", Vector3.zero, Quaternion.identity);
+		Host.Run(3f);  // this player's copy picks its colour, then its name
+		Assert.Equal("Me1", GameControl.control.playerName);
+	}
+
+	[Fact]
 	public void NoneAliveIsATieACancelledCountdownSaysSoAndTheShuffleMayKeepSlots() {
 		var (a, br) = Build();
 		var (rivalPlayer, rival) = DemonStreakTests.Rival(new Vector3(0, 0, 30));

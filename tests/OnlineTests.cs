@@ -89,6 +89,33 @@ public class OnlineTests {
 	}
 
 	[Fact]
+	public void RegionPickerShowsAndChangesTheSavedRegionThatTheConnectionJoins() {
+		GameControl game = Common.Control();
+		game.SelectedRegion = 3;
+		Common.Chat(game).gameObject.AddComponent<RoomChatLogger>();
+		Online.Things.photonView = game.gameObject.AddComponent<PhotonView>();
+		RegionPicker picker = null;
+		Host.AddScene("house", () => {  // the connection and the picker, rebuilt on each load
+			var net = new GameObject("Network");
+			net.AddComponent<ConnectThings>().ConnectInUpdate = true;
+			picker = net.AddComponent<RegionPicker>();
+			(picker.RegionText, picker.PlayersInRoomText, picker.YourPingText) = (new GameObject("Region").AddComponent<Text>(), new GameObject("Players").AddComponent<Text>(), new GameObject("Ping").AddComponent<Text>());
+		});
+		Host.LoadScene(1);
+		Host.Run(3f);
+		Assert.Equal(("US-EAST", "us"), (picker.RegionText.text, PhotonNetwork.CloudRegion));
+
+		picker.Change(1);  // the arrow: saved, and the scene reloads on the new region
+		Assert.Contains("\"SelectedRegion\":4", System.IO.File.ReadAllText(Application.persistentDataPath + game.settingSaveString));
+		Host.Run(3f);
+		Assert.Equal(("EUROPE", "eu"), (picker.RegionText.text, PhotonNetwork.CloudRegion));
+		picker.Change(-4);
+		Host.Run(3f);
+		Assert.Equal("OFFLINE", picker.RegionText.text);
+		Assert.True(PhotonNetwork.OfflineMode && PhotonNetwork.InRoom);
+	}
+
+	[Fact]
 	public void HorseCopyIsHandedTheLocalHorseHealthAndCannonAndStaysAlive() {
 		Room r = Build(0);
 		new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();

@@ -127,7 +127,7 @@ public class WareTests {
 		bool keptStart = false;
 		for (int e = 2; e <= 9; e++) {
 			RunUntil(w.Control, WareControl.State.Event);
-			Assert.Equal(9999f, mine.Score);  // no finish yet this event
+			Assert.Equal((9999f, 0f), (mine.Score, mine.NewWarePoints));  // no finish nor new points yet this event
 			keptStart |= w.Room.Car.transform.position == start;
 			start = w.Room.Car.transform.position;
 			Host.Run(2.5f);

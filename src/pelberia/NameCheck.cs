@@ -6,9 +6,9 @@ namespace pelberia
     {
         public static string IsThisTaken(string name)
         {
-            foreach (DummyWitch lot in GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>())
+            foreach (Photon.Pun.PhotonView lot in GameObject.FindWithTag("Dummies").GetComponentsInChildren<Photon.Pun.PhotonView>())
             {
-                if(!lot.PV.IsMine && lot.PV.Owner.NickName == name)
+                if(!lot.IsMine && lot.Owner.NickName == name)
                 {
                     name += "1";
                     return IsThisTaken(name);

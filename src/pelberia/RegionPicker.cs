@@ -53,12 +53,14 @@ namespace pelberia
 
         public void Change(int plus)
         {
-            SelectedRegion += plus;
+            // The saved region, numbered as ConnectThings numbers it, which reconnects when it changes.
+            SelectedRegion = GameControl.control.SelectedRegion + plus;
             if (SelectedRegion < 0)
-                SelectedRegion = 8;
-            if (SelectedRegion > 8)
+                SelectedRegion = 9;
+            if (SelectedRegion > 9)
                 SelectedRegion = 0;
 
+            GameControl.control.SelectedRegion = SelectedRegion;
             GameControl.control.SaveSettings();
             switch (SelectedRegion)
             {
@@ -67,36 +69,40 @@ namespace pelberia
                     RegionText.text = "OFFLINE";
                     break;
                 case 1:
-                    CurrentRegion = "eu";
-                    RegionText.text = "EUROPE";
-                    break;
-                case 2:
-                    CurrentRegion = "ru";
-                    RegionText.text = "RUSSIA";
-                    break;
-                case 3:
-                    CurrentRegion = "asia";
-                    RegionText.text = "SINGAPORE";
-                    break;
-                case 4:
-                    CurrentRegion = "jp";
-                    RegionText.text = "JAPAN";
-                    break;
-                case 5:
-                    CurrentRegion = "au";
-                    RegionText.text = "AUSTRALIA";
-                    break;
-                case 6:
                     CurrentRegion = "sa";
                     RegionText.text = "SOUTH AMERICA";
                     break;
-                case 7:
+                case 2:
                     CurrentRegion = "usw";
                     RegionText.text = "US-WEST";
                     break;
-                case 8:
+                case 3:
                     CurrentRegion = "us";
                     RegionText.text = "US-EAST";
+                    break;
+                case 4:
+                    CurrentRegion = "eu";
+                    RegionText.text = "EUROPE";
+                    break;
+                case 5:
+                    CurrentRegion = "ru";
+                    RegionText.text = "RUSSIA";
+                    break;
+                case 6:
+                    CurrentRegion = "asia";
+                    RegionText.text = "SINGAPORE";
+                    break;
+                case 7:
+                    CurrentRegion = "kr";
+                    RegionText.text = "KOREA";
+                    break;
+                case 8:
+                    CurrentRegion = "jp";
+                    RegionText.text = "JAPAN";
+                    break;
+                case 9:
+                    CurrentRegion = "au";
+                    RegionText.text = "AUSTRALIA";
                     break;
             }
             PhotonNetwork.PhotonServerSettings.AppSettings.FixedRegion = CurrentRegion;
