@@ -39,7 +39,8 @@ public class Satellite : MonoBehaviour
             {
                 GameObject control = GameObject.FindWithTag("Control");
                 control.GetComponentInChildren<ParkedText>().ShowText(scoreThis, velocity, distance);
-                if (racecar.Dummy != null && racecar.Dummy.Score < scoreThis) { racecar.Dummy.Score = scoreThis; }
+                // The copy's 9999 means no park yet, so the first park always replaces it.
+                if (racecar.Dummy != null && (racecar.Dummy.Score == 9999f || racecar.Dummy.Score < scoreThis)) { racecar.Dummy.Score = scoreThis; }
                 // Keeps only the best score for this level.
                 if(myLevel.LevelScore < scoreThis) { myLevel.LevelScore = scoreThis; }
                 towerControl.CurrentLevel = myLevel.LevelNr;

@@ -162,6 +162,7 @@ public class SpeedRunningThings : MonoBehaviour
         }
         RunnerCar.Rb.isKinematic = true;
         RunnerCar.ResetCar();
+        RunnerCar.CanPark = true;
 
         if (currentMapName != "")
         {
@@ -192,6 +193,8 @@ public class SpeedRunningThings : MonoBehaviour
     {
         MapSaveLoad.LoadMapFromTextAsset(textass);
         currentMapName = textass.name;
+        // A gate of the old map is no respawn point on the new one.
+        RunnerCar.RespawnPos = Vector3.zero;
         CloseRunMenu();
         StartTimerAndMovePlayerToStart();
     }

@@ -42,7 +42,7 @@ public class WareGoal : MonoBehaviour
 
 
             string name = GameControl.control.playerName;
-            // 99.99 is only a default; solo runs keep it as the dummy's score.
+            // 99.99 is only a default; solo runs keep it as the dummy's score, a race takes its clock.
             var timer = 99.99f;
 
             var eControl = GameObject.FindWithTag("WareControl");
@@ -59,6 +59,13 @@ public class WareGoal : MonoBehaviour
                 if(s != null)
                 {
                     s.GetComponent<SpeedRunningThings>().Finish();
+                }
+                // In a race, this client's race clock stops and its time is the finish.
+                var raceTimer = GameObject.FindWithTag("Control").GetComponentInChildren<pelberia.RaceTimer>();
+                if (raceTimer != null)
+                {
+                    raceTimer.Finished = true;
+                    timer = raceTimer.ClockTimer;
                 }
             }
 

@@ -106,6 +106,7 @@ public class ParkingTowerTests {
 		DummyCar dummy = t.Room.Car.Dummy;
 		Park(t, 0, new Vector3(0, -60, -20), 2.25f);
 		float first = t.Control.Levels[0].LevelScore;
+		Assert.Equal(first, dummy.Score);  // the first park reaches the copy, whatever its score
 		// Still on the pad: a second hit does not score.
 		Park(t, 0, new Vector3(0, -60, -20), 0.25f);
 		Assert.Equal(first, t.Control.Levels[0].LevelScore);

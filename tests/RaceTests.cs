@@ -66,15 +66,25 @@ public class RaceTests {
 		Assert.Equal(1f, float.Parse(r.Timer.ClockText.text), 1);
 		otherCopy.Score = 41.5f;  // the other player's finish, as its score sync delivers it
 
+		// This car touches the goal: its clock stops, and the copy takes and sends the time.
+		var goal = new GameObject("Goal").AddComponent<WareGoal>();
+		goal.transform.SetParent(new GameObject("Map").AddComponent<MapBuilder>().transform);  // the race map's goal piece
+		(goal.ExplodeFX, r.Room.Car.Dummy.GoalPartFX) = (Host.Prefab("ExplodeFX"), Host.Prefab("GoalPart"));
+		Host.Collide(goal.gameObject, new Collision(r.Room.Car.gameObject.AddComponent<BoxCollider>(), Vector3.forward, new ContactPoint(Vector3.zero, Vector3.up)));
+		float time = r.Timer.ClockTimer;
+		Host.Run(1f);
+		Assert.Equal((time, time), (r.Timer.ClockTimer, r.Room.Car.Dummy.Score));
+		Assert.Contains(Host.PhotonSentRpcs, s => s.Method == "RPCSyncScore" && (float)s.Args[0] == time);
+
 		RunUntil(r.Control, RaceControl.State.Winner);
-		Assert.Equal("Other is super speed!", r.Room.Chat.Lines.Last());
-		Assert.StartsWith("OtherOtherOther", r.Control.WinnerText.text);
+		Assert.Equal("Me is super speed!", r.Room.Chat.Lines.Last());
+		Assert.StartsWith("MeMeMe", r.Control.WinnerText.text);
 		RunUntil(r.Control, RaceControl.State.Wait);
 		Assert.Equal("", r.Control.WinnerText.text);
 	}
 
 	[Fact]
-	public void SoloFinishWinsNothingAndTheShuffleCanKeepAStart() {
+	public void ACarThatDidNotFinishNeverWinsAndTheShuffleCanKeepAStart() {
 		Race r = Build(0);
 		bool keptStart = false;
 		Vector3 last = Vector3.zero;
@@ -83,7 +93,6 @@ public class RaceTests {
 			Assert.Equal(9999f, r.Room.Car.Dummy.Score);  // no finish yet this round
 			keptStart |= r.Room.Car.transform.position == last;
 			last = r.Room.Car.transform.position;
-			r.Room.Car.Dummy.Score = 99.99f;  // WareGoal's solo default
 			RunUntil(r.Control, RaceControl.State.Winner);
 			Assert.Equal("NOBODY WINS", r.Room.Chat.Lines.Last());
 		}

@@ -122,6 +122,17 @@ public class SpeedRunTests {
 		Assert.Equal(Vector3.zero, car.RespawnPos);
 		Assert.Equal(new[] { "v5 - SPDRUN", "[START] - Canyon", "[START] - Canyon", "[FINISH] - Canyon - " + time.ToString("F3") },
 			File.ReadAllLines(Path.Combine(Application.persistentDataPath, "SPDRUN-LOG.txt")));
+
+		// A rewound run finishes again; a gate passed is forgotten when the map is loaded anew.
+		Press("Rewind");
+		Host.Run(3f);
+		Finish(GameObject.Find("Goal"), car);
+		Assert.StartsWith("[FINISH] - Canyon - ", File.ReadAllLines(Path.Combine(Application.persistentDataPath, "SPDRUN-LOG.txt"))[5]);
+		Host.Trigger(gate, Body(car));
+		Press("BuildMenu");
+		Host.Submit();
+		Host.Frame();
+		Assert.Equal(new Vector3(0, 1, -10), car.transform.position);
 	}
 
 	[Fact]

@@ -156,9 +156,9 @@ namespace pelberia
                         foreach (DummyCar scorer in fasters)
                         {
                             
-                            // The lowest Score wins, and scores equal to 99.99 are skipped. On a
+                            // The lowest Score wins; 99.99 and 9999 (no finish) are skipped. On a
                             // tie, the first one found keeps the win.
-                            if (scorer.Score < lowestTime && scorer.Score != 99.99f)
+                            if (scorer.Score < lowestTime && scorer.Score != 99.99f && scorer.Score != 9999f)
                             {
                                 lowestTime = scorer.Score;
                                 winnerString = scorer.PV.Owner.NickName;
