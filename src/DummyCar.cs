@@ -41,8 +41,8 @@ public class DummyCar : MonoBehaviour
             SyncScore();
     }
 
-    // A new round: no finish yet nor new ware points, and the local car is placed at its start, able to park again,
-    // and held (kinematic) until the countdown releases it.
+    // A new round: no finish yet nor new ware points, and the local car is placed at its start,
+    // able to park again, and held (kinematic) until the countdown releases it.
     [PunRPC]
     public void Respawn(Vector3 pos, Quaternion rot)
     {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Photon.Pun;
 
 namespace pelberia
 {
@@ -6,7 +7,7 @@ namespace pelberia
     {
         public static string IsThisTaken(string name)
         {
-            foreach (Photon.Pun.PhotonView lot in GameObject.FindWithTag("Dummies").GetComponentsInChildren<Photon.Pun.PhotonView>())
+            foreach (PhotonView lot in GameObject.FindWithTag("Dummies").GetComponentsInChildren<PhotonView>())
             {
                 if(!lot.IsMine && lot.Owner.NickName == name)
                 {
