@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -114,6 +115,7 @@ public class Arrow : MonoBehaviour {
 	}
 
 	private void ArrowStuck(Collider colli, Vector3 hitpoint) {
+		transform.position = hitpoint;
 		if (StuckSound != null)
 		StuckSound.Play();
 		flying = false;
@@ -153,13 +155,15 @@ public class Arrow : MonoBehaviour {
 		float explosionRadius = 2;
 
 		Collider[] cols = Physics.OverlapSphere(transform.position, explosionRadius, CollisionLayers);
+		List<Rigidbody> hitBodies = new List<Rigidbody>();
 		foreach (Collider col in cols) {
 			Rigidbody body = col.GetComponent<Rigidbody>();
 
 			if (body == null)
 				body = col.GetComponentInParent<Rigidbody>();
 
-			if (body != null) {
+			if (body != null && !hitBodies.Contains(body)) {
+				hitBodies.Add(body);
 				WitchMovement witch = body.GetComponent<WitchMovement>();
 				if (witch != null) {
 					Health witchHealth = witch.GetComponent<Health>();

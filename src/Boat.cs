@@ -299,7 +299,7 @@ public class Boat : MonoBehaviour
     {
         Witches.Clear();
         // The mesh was reparented in Start, so destroying the boat would not remove it on its own.
-        if (BoatMesh.gameObject != null)
+        if (BoatMesh != null)
         {
             Destroy(BoatMesh.gameObject);
         }

@@ -134,6 +134,12 @@ public class BombThings : MonoBehaviour
             return;
         }
 
+        // A press during the throw's wind-up waits for it, so the throw still spawns its bomb.
+        if (CurrentState == State.Attack)
+        {
+            return;
+        }
+
         // Pressing one button zeroes the other two charges, so only the most recent held direction
         // releases a throw.
         if (left)
@@ -305,7 +311,9 @@ public class BombThings : MonoBehaviour
                     LaunchSound.Play();
 
                     Vector3 frc = swingDir;
-                    float throwForce = 5;
+                    // Throw speed depends on the held force: 5 * (0.75 + force), so 3.75 at no hold
+                    // up to 8.75 at a full second.
+                    float throwForce = 5 * (0.75f + attackForce);
 
                     Arrow arr = Instantiate(Sharper, shootPos, dirRot).GetComponent<Arrow>();
                     arr.IgnoreThisColli = PlayerColli;

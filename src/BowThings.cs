@@ -130,6 +130,11 @@ public class BowThings : MonoBehaviour
         {
             return;
         }
+        // A press during the shot's wind-up waits for it, so the shot still fires.
+        if (this.CurrentState == State.Attack)
+        {
+            return;
+        }
         if (button)
         {
             this.AimLine.SetActive(true);
@@ -282,9 +287,8 @@ public class BowThings : MonoBehaviour
                             Arrow[] componentsInChildren = gameObject.GetComponentsInChildren<Arrow>();
                             for (int i = 0; i < componentsInChildren.Length; i++)
                             {
-                                // Unlike the straight shot, these bonus arrows are given no
-                                // collider to ignore.
                                 Arrow arrow2 = componentsInChildren[i];
+                                arrow2.IgnoreThisColli = this.PlayerColli;
                                 arrow2.Velocity = arrow2.transform.forward * num3;
                             }
                             Arrow component = UnityEngine.Object.Instantiate<GameObject>(this.Arrow, this.shootPos, b).GetComponent<Arrow>();

@@ -258,7 +258,7 @@ public class ColosseumBoss : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (this.Mesh.gameObject != null)
+        if (this.Mesh != null)
         {
             UnityEngine.Object.Destroy(this.Mesh.gameObject);
         }

@@ -72,7 +72,8 @@ public class Flammable : MonoBehaviour
                 foreach (Collider coll in colls)
                 {
                     Flammable aFlammable = coll.GetComponent<Flammable>();
-                    aFlammable.StartBurn();
+                    if (aFlammable != null)
+                        aFlammable.StartBurn();
                 }
             }
 
@@ -172,7 +173,7 @@ public class Flammable : MonoBehaviour
 
         if (AshDust == false) return;
 
-        if(other.gameObject.CompareTag("Player"))
+        if(other.gameObject.CompareTag("Player") && DustPart != null)
         {
             DustTimer = 0.5f;
             var main = DustPart.emission;

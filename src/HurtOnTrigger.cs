@@ -17,6 +17,7 @@ public class HurtOnTrigger : MonoBehaviour
         this.timer += Time.deltaTime;
         if (this.timer > 0.1f)
         {
+            this.timer = 0f;
             this.ToggleColli.enabled = !this.ToggleColli.enabled;
         }
     }

@@ -285,6 +285,11 @@ public class SwordThings : MonoBehaviour
 		{
 			return;
 		}
+		// A press during a swing waits for it, so the swing still strikes.
+		if(CurrentState == State.Attack)
+		{
+			return;
+		}
 		
 		// Each direction charges while held and swings on release; holding a direction clears the
 		// other two timers, so only one charge exists at a time.

@@ -179,7 +179,7 @@ public class UfoMove : MonoBehaviour
 	
 	private void OnDestroy()
 	{
-		if(UfoMesh.gameObject != null)
+		if(UfoMesh != null)
 		{
 			Destroy(UfoMesh.gameObject);
 		}

@@ -19,9 +19,9 @@ public class WaterSphere : MonoBehaviour
 			Collider[] hitColliders = Physics.OverlapSphere(transform.position, 4f, FlammableLayer);
 			for(int i = 0; i < hitColliders.Length; i++)
 			{
-				// Every collider on FlammableLayer is assumed to carry Flammable.
 				Flammable f = hitColliders[i].GetComponent<Flammable>();
-				f.StopBurn();
+				if(f != null)
+					f.StopBurn();
 			}
 		}
 	}

@@ -141,8 +141,8 @@ public class WitchMovement : MonoBehaviour
 		}
 		if (this.Bow.Aiming || this.Bomb.Aiming)
 		{
-			// While aiming, the sign flips and input pushes the witch backward at 30% strength.
-			d = -d * 0.3f;
+			// While aiming, input moves the witch at 30% strength.
+			d *= 0.3f;
 		}
 		this.Rb.velocity += this.MoveDir * d * num;
 		if (!this.OnWall && !this.Grounded && !this.Butting)

@@ -189,13 +189,14 @@ public class Spellbook : MonoBehaviour
             case 1:
                  GameObject grassfx = Instantiate(GrassHealFX, pos, rot);
                  Destroy(grassfx, 0.8f);
-                 // Every collider on FlammableLayer within 5 units is reset and, if it has Health,
-                 // healed by 0.5; each one is expected to carry a Flammable component.
+                 // Every collider on FlammableLayer within 5 units is reset if it has a Flammable and,
+                 // if it has Health, healed by 0.5.
                  Collider[] coll = Physics.OverlapSphere(pos, 5, FlammableLayer);
                  for (int i = 0; i < coll.Length; i++)
                  {
                      Flammable fl = coll[i].GetComponent<Flammable>();
-                     fl.Reset();
+                     if (fl != null)
+                         fl.Reset();
                      Health h = coll[i].GetComponent<Health>();
                      if (h != null)
                      {

@@ -84,6 +84,7 @@ public class SpellsTests {
 		WitchMovement w = Witch();
 		Flammable hay = Thing("Hay", new Vector3(0, 3, 6), new Vector3(2, 6, 2), hp: 10);
 		Flammable next = Thing("NextHay", new Vector3(1.5f, 3, 6), new Vector3(1, 6, 1));
+		WitchMovementTests.Box("Stone", new Vector3(-1.5f, 3, 6), Vector3.one, Straw);  // on the straw layer, with no Flammable
 		WitchMovementTests.Run(0.1f, w);
 
 		// Fire: the first orb glows, and after the half-second wind-up a fireball flies ahead and up.

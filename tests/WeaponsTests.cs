@@ -81,7 +81,7 @@ public class WeaponsTests {
 		Vector3 stuckAt = headOn.transform.position;
 		Run(0.1f, w);
 		Assert.Equal(stuckAt, headOn.transform.position);
-		Assert.InRange(stuckAt.z, 2.1f, 2.5f);
+		Assert.Equal(2.5f, stuckAt.z, 3);  // at the wall's face
 
 		// A swing throws back a flying arrow in its reach, and hits the pong ball on, 10% faster, which
 		// knocks her back and stuns her.
@@ -114,5 +114,64 @@ public class WeaponsTests {
 		pong.Velocity = new Vector3(0, -12, 0);
 		Run(0.5f, w);
 		Assert.True(pong.Velocity.y > 0f && pong.Velocity.magnitude < 12f, "bounced: " + pong.Velocity);
+	}
+
+	[Fact]
+	public void AimingSlowsHerAlongTheStickAndTheHighShotSparesHer() {
+		World();
+		WitchMovement w = Witch(new Vector3(0, 0.5f, 0));
+		// The high shot's bonus group holds an arrow that starts behind her and flies on through her.
+		GameObject bonus = ArrowPrefab("BonusArrow");
+		bonus.transform.SetParent(w.Bow.BonusArrowHigh.transform, false);
+		bonus.transform.localPosition = new Vector3(0, 0, -1.5f);
+		Run(0.2f, w);
+		Press("NextWeapon", 0.02f, w);
+
+		// Aiming, the stick still moves her its way, slower.
+		Host.SetAxis("Vertical", 1f);
+		Press("SwordUp", 0.5f, w);
+		Host.SetAxis("Vertical", 0f);
+		Assert.True(w.transform.position.z > 0.1f, "moved forward: " + w.transform.position);
+		Run(0.5f, w);
+		Assert.Equal(3f, w.GetComponent<Health>().HitPoints);
+		Assert.Null(w.HeadBob.GetComponentInChildren<Arrow>());
+	}
+
+	[Fact]
+	public void ChargeSpeedsTheBombAPressInTheWindUpKeepsItAndItsBlastPushesEachBodyOnce() {
+		World();
+		WitchMovement w = Witch(new Vector3(0, 0.5f, 0));
+		Run(0.2f, w);
+		Press("PreviousWeapon", 0.02f, w);
+		float Thrown(float hold) {
+			Press("SwordUp", hold, w);
+			Run(0.2f, w);
+			Arrow bomb = Object.FindObjectOfType<Arrow>();
+			Object.DestroyImmediate(bomb.gameObject);
+			return bomb.Velocity.magnitude;
+		}
+		Assert.True(Thrown(1f) > 1.5f * Thrown(0.05f), "a held bomb flies faster");
+
+		// A press during the wind-up waits for the throw, whose bomb still flies.
+		Run(0.5f, w);
+		Press("SwordUp", 0.1f, w);
+		Run(0.04f, w);
+		Press("SwordLeft", 0.3f, w);
+		Assert.NotNull(Object.FindObjectOfType<Arrow>());
+
+		// A body with two colliders is pushed as far as a body with one.
+		Rigidbody Body(Vector3 at, int colliders) {
+			GameObject b = Box("Body", at, Vector3.one * 0.4f);
+			for (int i = 1; i < colliders; i++) Box("Part", at, Vector3.one * 0.4f).transform.SetParent(b.transform);
+			Rigidbody rb = b.AddComponent<Rigidbody>();
+			rb.useGravity = false;
+			return rb;
+		}
+		Rigidbody one = Body(new Vector3(31, 0.5f, 0), 1), two = Body(new Vector3(29, 0.5f, 0), 2);
+		Arrow blast = Object.Instantiate(w.Bomb.Sharper, new Vector3(30, 0.3f, 0), Quaternion.identity).GetComponent<Arrow>();
+		(blast.ExplodeOnHit, blast.Velocity) = (true, new Vector3(0, -10, 0));
+		Run(0.1f, w);
+		Assert.True(one.velocity.magnitude > 1f);
+		Assert.Equal(one.velocity.magnitude, two.velocity.magnitude, 3);
 	}
 }

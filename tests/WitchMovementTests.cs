@@ -167,7 +167,7 @@ public class WitchMovementTests {
 	}
 
 	/// <summary>An arrow prefab: flies on the ground and witch layers, and can be parried on the sword layer.</summary>
-	static GameObject ArrowPrefab(string name) {
+	public static GameObject ArrowPrefab(string name) {
 		GameObject p = Host.Prefab(name);
 		p.layer = SwordLayer;
 		p.AddComponent<SphereCollider>().radius = 0.1f;
