@@ -89,17 +89,17 @@ public class CarriageCannon : MonoBehaviour
                 rec.SetActive(false);
             }
         }
-        // Segments light as the timer falls below 1.5, 1, 0.5 and 0, so Recharge needs four
+        // Segments light as the timer falls below 0.75, 0.5, 0.25 and 0, so Recharge needs four
         // entries.
-        if(fireTimer<1.5f)
+        if(fireTimer<0.75f)
         {
             Recharge[0].SetActive(true);
         }
-        if (fireTimer < 1f)
+        if (fireTimer < 0.5f)
         {
             Recharge[1].SetActive(true);
         }
-        if (fireTimer < 0.5f)
+        if (fireTimer < 0.25f)
         {
             Recharge[2].SetActive(true);
         }

@@ -130,6 +130,7 @@ public class GS_Selectable : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
 
     public void OnSliderValueChange()
     {
-        AudioManager.PlaySliderSound();
+        if (AudioManager != null)
+            AudioManager.PlaySliderSound();
     }
 }

@@ -61,6 +61,7 @@ public class MapPiece : MonoBehaviour
             }
             return;
         }
+        doStackCheck = true;
 
         if (buildControls == null)
         {

@@ -226,7 +226,7 @@ public class WareControl : MonoBehaviour
         //Randomize DummyCars to Starts
         for (int i = 0; i < dummies.Length; i++)
         {
-            dummies[i].PV.RPC("Respawn", RpcTarget.All, (tempStarts[i].position + Vector3.up * 0.5f), tempStarts[i].rotation);
+            dummies[i].PV.RPC("Respawn", RpcTarget.Others, (tempStarts[i].position + Vector3.up * 0.5f), tempStarts[i].rotation);
             dummies[i].Respawn(tempStarts[i].position, tempStarts[i].rotation);
         }
 
@@ -388,7 +388,7 @@ public class WareControl : MonoBehaviour
         }
 
         finishTime = time;
-        PV.RPC("RPCEventReallyFinished", RpcTarget.All, name);
+        PV.RPC("RPCEventReallyFinished", RpcTarget.Others, name);
         RPCEventReallyFinished(name);
         SyncTime();
     }

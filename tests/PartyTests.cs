@@ -210,4 +210,23 @@ public class PartyTests {
 		Assert.Equal(250f, b.Table.PlayerAPot);
 		Assert.Equal(PartyControl.State.Table, b.Party.CurrentState);
 	}
+
+	[Fact]
+	public void TheBoatCameraLocksOnAndLetsGoOutOfRange() {
+		WitchMovement w = Witch();
+		BudCamera cam = BudCam(w.Rb);
+		Transform rock = Point("Rock", new Vector3(100, 0.5f, 0));
+		rock.gameObject.tag = "LockOnAble";
+		WitchMovementTests.Run(0.5f, w);
+		Assert.Same(rock, cam.LockOnTarget);
+
+		// Sailed far away, the lock lets go and the stick turns the camera again.
+		w.transform.position = new Vector3(-600, 0.5f, 0);
+		WitchMovementTests.Run(0.1f, w);
+		Assert.Null(cam.LockOnTarget);
+		float yaw = cam.SnapAmt;
+		Host.SetAxis("CameraHorizontal", 1f);
+		WitchMovementTests.Run(0.5f, w);
+		Assert.True(cam.SnapAmt > yaw + 50f, "turned: " + cam.SnapAmt);
+	}
 }

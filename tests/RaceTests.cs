@@ -60,6 +60,10 @@ public class RaceTests {
 		Assert.True(r.Room.Car.Rb.isKinematic);
 		Assert.Equal(start, r.Room.Car.transform.position);
 		Assert.Equal(2f, float.Parse(r.Timer.ClockText.text), 1);  // counting down
+		// The master's sync, as a client takes it: the master's clock less the time since it was sent.
+		float clock = r.Timer.ClockTimer;
+		r.Timer.PV.RPC("RPCSyncTime", RpcTarget.All, clock - 0.02f, Online.Things.CurrentTime - 0.02f);
+		Assert.Equal(clock - 0.04f, r.Timer.ClockTimer, 3);
 
 		Host.Run(3f);
 		Assert.False(r.Room.Car.Rb.isKinematic);  // released after 3 s

@@ -126,7 +126,7 @@ namespace boatbuds
                     lookPos += (TableTarget.position - lookPos) / 2.29f;
                 }
                 float dampFactor2 = 1f - Mathf.Exp(-5f * Time.deltaTime);
-                transform.position = Vector3.Lerp(transform.position, ting.position, dampFactor2);
+                transform.position = Vector3.Lerp(transform.position, lookPos, dampFactor2);
 
                 // If the pivot falls more than 30 units behind the lead point, it jumps there
                 // instead of gliding across.
@@ -224,6 +224,11 @@ namespace boatbuds
 
         void LockOnThings()
         {
+            // A target beyond the 500-unit search range is dropped, and the stick takes the yaw again.
+            if (LockOnTarget != null && Vector3.Distance(FollowRb.transform.position, LockOnTarget.position) > 500f)
+            {
+                LockOnTarget = null;
+            }
             if (LockOnTarget != null)
             {
 

@@ -75,7 +75,7 @@ namespace boatbuds
         void OnDestroy()
         {
             // PlayerRb was detached in Start, so it has to be destroyed here explicitly.
-            if (PlayerRb.gameObject != null)
+            if (PlayerRb != null)
             {
                 Destroy(PlayerRb.gameObject);
             }

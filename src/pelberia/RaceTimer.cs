@@ -90,9 +90,9 @@ namespace pelberia {
         [PunRPC]
         void RPCSyncTime(float clocktime, float synctime)
         {
-            // The delay is the time elapsed since the master sent. Sent at 10.00 and received at
-            // 10.15 takes 0.15 off. A negative delay is treated as 0, so the clock never moves
-            // back.
+            // The clock takes the master's value less the time elapsed since the master sent. Sent
+            // at 10.00 and received at 10.15 takes 0.15 off. A negative delay is treated as 0, so
+            // the clock never moves back.
             float adjust = Online.Things.CurrentTime - synctime;
 
             if (adjust < 0f)
@@ -100,7 +100,7 @@ namespace pelberia {
                 adjust = 0f;
             }
 
-            ClockTimer -= adjust;
+            ClockTimer = clocktime - adjust;
         }
     }
 }
