@@ -179,9 +179,9 @@ public class SpeedRunningThings : MonoBehaviour
 
         SelectToOpen.SetActive(false);
         RunMenu.SetActive(true);
+        // Menu buttons are built only once; later openings reuse them.
         BuildMenu();
         RunMenu.GetComponentInChildren<Selectable>().Select();
-        // Menu buttons are built only once; later openings reuse them.
         CurrentButtonY = 0;
     }
     void CloseRunMenu()
