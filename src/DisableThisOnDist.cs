@@ -47,11 +47,11 @@ public class DisableThisOnDist : MonoBehaviour
             if (this.Boss != null)
             {
                 this.Boss.SetActive(true);
-                BossHealth componentInChildren = this.Boss.GetComponentInChildren<BossHealth>();
-                if (componentInChildren != null)
+                BossHealth bossHealth = this.Boss.GetComponentInChildren<BossHealth>();
+                if (bossHealth != null)
                 {
                     // A boss reactivated by coming back gets its health reset.
-                    componentInChildren.Reset();
+                    bossHealth.Reset();
                 }
             }
             if (this.ISink != null)
