@@ -74,11 +74,11 @@ public class Bullet : MonoBehaviour
         // tagged BulletHit.
         if (other.gameObject.CompareTag("BulletDodge"))
         {
-            Flammable component = other.GetComponent<Flammable>();
-            if (component != null)
+            Flammable flammable = other.GetComponent<Flammable>();
+            if (flammable != null)
             {
-                component.DustTimer = 0.3f;
-                ParticleSystem.EmissionModule emission = component.DustPart.emission;
+                flammable.DustTimer = 0.3f;
+                ParticleSystem.EmissionModule emission = flammable.DustPart.emission;
                 emission.enabled = true;
             }
         }
@@ -86,19 +86,19 @@ public class Bullet : MonoBehaviour
         {
             return;
         }
-        Rigidbody component2 = other.gameObject.GetComponent<Rigidbody>();
-        if (component2 != null)
+        Rigidbody body = other.gameObject.GetComponent<Rigidbody>();
+        if (body != null)
         {
-            Vector3 vector = component2.position - base.transform.position;
-            vector.y = 0f;
+            Vector3 pushDir = body.position - base.transform.position;
+            pushDir.y = 0f;
             // The horizontal push of 300 is applied at the bullet's position, so the target can
             // spin as well as move.
-            component2.AddForceAtPosition(vector.normalized * 300f, base.transform.position, ForceMode.Impulse);
+            body.AddForceAtPosition(pushDir.normalized * 300f, base.transform.position, ForceMode.Impulse);
         }
-        Health component3 = other.gameObject.GetComponent<Health>();
-        if (component3 != null)
+        Health targetHealth = other.gameObject.GetComponent<Health>();
+        if (targetHealth != null)
         {
-            component3.RecieveDamage(1.25f);
+            targetHealth.RecieveDamage(1.25f);
         }
         this.Explode();
     }

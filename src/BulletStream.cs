@@ -31,22 +31,22 @@ public class BulletStream : MonoBehaviour
             // One pair per physics step; 20 pairs take 20 fixed steps.
             yield return new WaitForFixedUpdate();
             this.bulletRot += this.rotPlus;
-            Vector3 normalized = base.transform.forward;
-            normalized.y = 0f;
-            Quaternion quaternion = Quaternion.LookRotation(normalized, Vector3.up);
+            Vector3 flatForward = base.transform.forward;
+            flatForward.y = 0f;
+            Quaternion facing = Quaternion.LookRotation(flatForward, Vector3.up);
             // The angle builds up, for example 4, 8, 12 degrees; the second bullet mirrors it on
             // the other side, offset dist units sideways.
-            Quaternion b = quaternion * Quaternion.Euler(0f, this.bulletRot, 0f);
-            Quaternion b2 = quaternion * Quaternion.Euler(0f, -this.bulletRot, 0f);
-            Vector3 a = b * Vector3.right * this.dist;
-            Vector3 a2 = b2 * -Vector3.right * this.dist;
+            Quaternion rightRot = facing * Quaternion.Euler(0f, this.bulletRot, 0f);
+            Quaternion leftRot = facing * Quaternion.Euler(0f, -this.bulletRot, 0f);
+            Vector3 rightOffset = rightRot * Vector3.right * this.dist;
+            Vector3 leftOffset = leftRot * -Vector3.right * this.dist;
             if (this.Bullet != null)
             {
-                SpawnPooled.Spawn(this.Bullet, base.transform.position + a, b);
+                SpawnPooled.Spawn(this.Bullet, base.transform.position + rightOffset, rightRot);
             }
             if (this.Bullet != null)
             {
-                SpawnPooled.Spawn(this.Bullet, base.transform.position + a2, b2);
+                SpawnPooled.Spawn(this.Bullet, base.transform.position + leftOffset, leftRot);
             }
         }
         // The object is removed only after every pair has been spawned.
