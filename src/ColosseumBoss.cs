@@ -59,9 +59,9 @@ public class ColosseumBoss : MonoBehaviour
 
     private void LaserAttack()
     {
-        float num = this.health.HitPoints / this.health.MaxHitPoints;
+        float healthFraction = this.health.HitPoints / this.health.MaxHitPoints;
         // Attacks start only after the first damage.
-        if (num == 1f)
+        if (healthFraction == 1f)
         {
             return;
         }
@@ -69,54 +69,50 @@ public class ColosseumBoss : MonoBehaviour
         {
             return;
         }
-        float num2 = 1f;
+        float speedUp = 1f;
         // Each health band below 60%, 40% and 20% speeds up the laser timer by 0.2, up to 1.6x.
-        if ((double)num < 0.6)
+        if (healthFraction < 0.6f)
         {
-            num2 += 0.2f;
+            speedUp += 0.2f;
         }
-        if ((double)num < 0.4)
+        if (healthFraction < 0.4f)
         {
-            num2 += 0.2f;
+            speedUp += 0.2f;
         }
-        if ((double)num < 0.2)
+        if (healthFraction < 0.2f)
         {
-            num2 += 0.2f;
+            speedUp += 0.2f;
         }
-        this.laserTimer += Time.deltaTime * num2;
+        this.laserTimer += Time.deltaTime * speedUp;
         if (this.laserTimer > 4f)
         {
             this.laserTimer = 0f;
-            Vector3 vector = base.transform.forward;
-            DummyWitch[] componentsInChildren = GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>();
-            if (componentsInChildren.Length == 0)
+            Vector3 toTarget = base.transform.forward;
+            DummyWitch[] dummies = GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>();
+            if (dummies.Length == 0)
             {
                 return;
             }
-            List<DummyWitch> list = new List<DummyWitch>();
-            foreach (DummyWitch dummyWitch in componentsInChildren)
+            List<DummyWitch> inRange = new List<DummyWitch>();
+            foreach (DummyWitch dummyWitch in dummies)
             {
                 // Only dummies within 60 units can be targeted.
                 if (Vector3.Distance(base.transform.position, dummyWitch.transform.position) < 60f)
                 {
-                    list.Add(dummyWitch);
+                    inRange.Add(dummyWitch);
                 }
             }
-            if (list.Count == 0)
+            if (inRange.Count == 0)
             {
                 return;
             }
-            int index = Random.Range(0, list.Count);
-            vector = list[index].transform.position - base.transform.position;
-            float syncTime = global::pelberia.Online.Things.CurrentTime;
-            this.PV.RPC("RPCStartLaser", RpcTarget.Others, new object[]
-            {
-                vector,
-                syncTime
-            });
+            int index = Random.Range(0, inRange.Count);
+            toTarget = inRange[index].transform.position - base.transform.position;
+            float syncTime = pelberia.Online.Things.CurrentTime;
+            this.PV.RPC("RPCStartLaser", RpcTarget.Others, toTarget, syncTime);
             // The master runs the RPC locally with the same time stamp, so every copy uses the
             // same timing.
-            this.RPCStartLaser(vector, syncTime);
+            this.RPCStartLaser(toTarget, syncTime);
         }
     }
 
@@ -125,19 +121,19 @@ public class ColosseumBoss : MonoBehaviour
     {
         // The 1 s wind-up is shortened by the delay the network has already caused; a delay over 1
         // s gives a negative wait that starts at once.
-        float num = global::pelberia.Online.Things.CurrentTime - time;
-        if (num < 0f)
+        float delay = pelberia.Online.Things.CurrentTime - time;
+        if (delay < 0f)
         {
-            num = 0f;
+            delay = 0f;
         }
-        float wt = 1f - num;
+        float wt = 1f - delay;
         this.Laser.StartLaser(dir, wt);
     }
 
     private void BeamAttacks()
     {
-        float num = this.health.HitPoints / this.health.MaxHitPoints;
-        if (num == 1f)
+        float healthFraction = this.health.HitPoints / this.health.MaxHitPoints;
+        if (healthFraction == 1f)
         {
             return;
         }
@@ -145,45 +141,41 @@ public class ColosseumBoss : MonoBehaviour
         {
             return;
         }
-        float num2 = 1f;
-        if ((double)num < 0.6)
+        float speedUp = 1f;
+        if (healthFraction < 0.6f)
         {
-            num2 += 0.2f;
+            speedUp += 0.2f;
         }
-        if ((double)num < 0.4)
+        if (healthFraction < 0.4f)
         {
-            num2 += 0.2f;
+            speedUp += 0.2f;
         }
-        if ((double)num < 0.2)
+        if (healthFraction < 0.2f)
         {
             // The last band adds 0.42 instead of 0.2, so beams reach 1.82x at low health.
-            num2 += 0.42f;
+            speedUp += 0.42f;
         }
-        this.beamTimer += Time.deltaTime * num2;
-        if ((double)this.beamTimer > 1.5)
+        this.beamTimer += Time.deltaTime * speedUp;
+        if (this.beamTimer > 1.5f)
         {
             this.beamTimer = 0f;
-            int b = Random.Range(0, this.Beams.Length);
-            float syncTime = global::pelberia.Online.Things.CurrentTime;
-            this.PV.RPC("RPCStartBeam", RpcTarget.Others, new object[]
-            {
-                b,
-                syncTime
-            });
-            this.RPCStartBeam(b, syncTime);
+            int beamIndex = Random.Range(0, this.Beams.Length);
+            float syncTime = pelberia.Online.Things.CurrentTime;
+            this.PV.RPC("RPCStartBeam", RpcTarget.Others, beamIndex, syncTime);
+            this.RPCStartBeam(beamIndex, syncTime);
         }
     }
 
     [PunRPC]
-    private void RPCStartBeam(int b, float time)
+    private void RPCStartBeam(int beamIndex, float time)
     {
-        float num = global::pelberia.Online.Things.CurrentTime - time;
-        if (num < 0f)
+        float delay = pelberia.Online.Things.CurrentTime - time;
+        if (delay < 0f)
         {
-            num = 0f;
+            delay = 0f;
         }
-        float wt = 1f - num;
-        this.Beams[b].StartGrow(wt);
+        float wt = 1f - delay;
+        this.Beams[beamIndex].StartGrow(wt);
     }
 
     /// <summary>
@@ -197,9 +189,9 @@ public class ColosseumBoss : MonoBehaviour
         {
             this.currentPoint = this.nextPoint;
         }
-        Vector3 vector = this.MovePoints[this.currentPoint].position - base.transform.position;
+        Vector3 toPoint = this.MovePoints[this.currentPoint].position - base.transform.position;
         // Speed is added every step without a limit, so any cap comes from drag on the body.
-        this.rb.velocity += vector.normalized * this.MoveSpeed;
+        this.rb.velocity += toPoint.normalized * this.MoveSpeed;
     }
 
     private void MoveTargeting()
@@ -218,27 +210,20 @@ public class ColosseumBoss : MonoBehaviour
 
     private void NewTarget()
     {
-        int num = 0;
-        float num2 = this.health.HitPoints / this.health.MaxHitPoints;
+        int targetPoint = 0;
+        float healthFraction = this.health.HitPoints / this.health.MaxHitPoints;
         // At full health the boss always targets point 0.
-        if (num2 != 1f)
+        if (healthFraction != 1f)
         {
-            num = Random.Range(0, this.MovePoints.Length);
+            targetPoint = Random.Range(0, this.MovePoints.Length);
         }
-        float syncTime = global::pelberia.Online.Things.CurrentTime;
+        float syncTime = pelberia.Online.Things.CurrentTime;
         Vector3 velocity = this.rb.velocity;
         Quaternion rotation = base.transform.rotation;
         // Sends position, velocity and rotation along with the target so remote copies snap back
         // into line every 1.5 s.
-        this.PV.RPC("RPCNewTarget", RpcTarget.Others, new object[]
-        {
-            base.transform.position,
-            num,
-            velocity,
-            rotation,
-            syncTime
-        });
-        this.RPCNewTarget(base.transform.position, num, velocity, rotation, syncTime);
+        this.PV.RPC("RPCNewTarget", RpcTarget.Others, base.transform.position, targetPoint, velocity, rotation, syncTime);
+        this.RPCNewTarget(base.transform.position, targetPoint, velocity, rotation, syncTime);
     }
 
     [PunRPC]
@@ -247,12 +232,12 @@ public class ColosseumBoss : MonoBehaviour
         base.transform.position = currentPos;
         base.transform.rotation = rot;
         this.rb.velocity = velo;
-        float num = global::pelberia.Online.Things.CurrentTime - time;
-        if (num < 0f)
+        float delay = pelberia.Online.Things.CurrentTime - time;
+        if (delay < 0f)
         {
-            num = 0f;
+            delay = 0f;
         }
-        this.waitTime = 1f - num;
+        this.waitTime = 1f - delay;
         this.nextPoint = next;
     }
 
