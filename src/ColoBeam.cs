@@ -23,8 +23,8 @@ public class ColoBeam : MonoBehaviour
     private void GrowThings()
     {
         // The scale always eases toward the target, so a stopped beam shrinks back to 0.1 wide.
-        Vector3 b = new Vector3(this.growTime + 0.1f, 1f, 1f);
-        base.transform.localScale = Vector3.Lerp(base.transform.localScale, b, Time.deltaTime * 5f);
+        Vector3 targetScale = new Vector3(this.growTime + 0.1f, 1f, 1f);
+        base.transform.localScale = Vector3.Lerp(base.transform.localScale, targetScale, Time.deltaTime * 5f);
         if (!this.Growing)
         {
             return;

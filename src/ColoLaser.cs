@@ -32,8 +32,8 @@ public class ColoLaser : MonoBehaviour
         {
             // Closed means Z scale 0; the laser opens to full scale only while active and under
             // 2.5 s.
-            Vector3 b = new Vector3(1f, 1f, 0f);
-            base.transform.localScale = Vector3.Lerp(base.transform.localScale, b, Time.deltaTime * 10f);
+            Vector3 closedScale = new Vector3(1f, 1f, 0f);
+            base.transform.localScale = Vector3.Lerp(base.transform.localScale, closedScale, Time.deltaTime * 10f);
         }
         else
         {
@@ -50,8 +50,8 @@ public class ColoLaser : MonoBehaviour
         }
         this.laserTime += Time.deltaTime;
         // The laser sweeps around its local X axis at RotSpeed degrees per second.
-        Vector3 a = new Vector3(-this.RotSpeed, 0f, 0f);
-        base.transform.Rotate(a * Time.deltaTime, Space.Self);
+        Vector3 sweep = new Vector3(-this.RotSpeed, 0f, 0f);
+        base.transform.Rotate(sweep * Time.deltaTime, Space.Self);
         if (this.laserTime > 2.9f)
         {
             this.StopLaser();
