@@ -6,8 +6,8 @@ public class DirLight : MonoBehaviour
 	{
 		// The light intensity flickers by a small ping-pong amount around a base of a third of
 		// maxDot.
-		float num = GameControl.control.maxDot * 0.333f;
-		this.Light.intensity = num + Mathf.PingPong(Time.time * 3f, 0.02f + num * 0.15f);
+		float baseIntensity = GameControl.control.maxDot * 0.333f;
+		this.Light.intensity = baseIntensity + Mathf.PingPong(Time.time * 3f, 0.02f + baseIntensity * 0.15f);
 	}
 
 	public Light Light;

@@ -8,9 +8,9 @@ public class FogDensity : MonoBehaviour
     {
         // Density falls by 0.000012 per unit of height above 20, reaching zero around a height of
         // 478 (0.0055 / 0.000012 ≈ 458 above 20).
-        float z = (transform.position.y - 20);
+        float heightAbove20 = (transform.position.y - 20);
 
-        FogD = 0.0055f - (z * 0.000012f);
+        FogD = 0.0055f - (heightAbove20 * 0.000012f);
         if (FogD < 0)
             FogD = 0;
 
