@@ -123,8 +123,8 @@ public class DummyWitch : MonoBehaviour
                 return;
             }
 
-            float pi = (Ping.ping + Ping.onlinePing);
-            Vector3 futureMove = MyRb.velocity * (0.05f + pi * 0.0002f);
+            float totalPing = (Ping.ping + Ping.onlinePing);
+            Vector3 futureMove = MyRb.velocity * (0.05f + totalPing * 0.0002f);
             futureMove = clip.AdjustCheck(WitchRb.transform.position, futureMove, WitchRb.transform.rotation);
 
             Vector3 TargetPos = transform.position;
