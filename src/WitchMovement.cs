@@ -59,32 +59,32 @@ public class WitchMovement : MonoBehaviour
 
 	private void GetMoveDir()
 	{
-		Vector3 zero = Vector3.zero;
-		zero.x = this.rewiredPlayer.GetAxis("Horizontal");
-		zero.y = this.rewiredPlayer.GetAxis("Vertical");
+		Vector3 input = Vector3.zero;
+		input.x = this.rewiredPlayer.GetAxis("Horizontal");
+		input.y = this.rewiredPlayer.GetAxis("Vertical");
 		if (GameControl.control.botTest)
 		{
 			this.botvariation += Time.deltaTime;
-			float num = 1f;
+			float sideways = 1f;
 			// The bot walks forward while drifting sideways: x is 0.1 for 2 seconds, then -0.01
 			// for 2 seconds, and the cycle repeats.
 			if (this.botvariation > 2f)
 			{
-				num = -0.1f;
+				sideways = -0.1f;
 			}
 			if (this.botvariation > 4f)
 			{
 				this.botvariation = 0f;
 			}
-			zero.x = num * 0.1f;
-			zero.y = 1f;
+			input.x = sideways * 0.1f;
+			input.y = 1f;
 		}
 		// The camera forward is flattened before it is normalized, so a tilted camera does not
 		// slow forward movement.
-		Vector3 a = Camera.main.transform.TransformDirection(Vector3.forward);
-		a.y = 0f;
-		a.Normalize();
-		this.MoveDir = zero.y * a + zero.x * Camera.main.transform.right;
+		Vector3 cameraForward = Camera.main.transform.TransformDirection(Vector3.forward);
+		cameraForward.y = 0f;
+		cameraForward.Normalize();
+		this.MoveDir = input.y * cameraForward + input.x * Camera.main.transform.right;
 		// Clamping keeps a diagonal stick from moving faster than 1.
 		this.MoveDir = Vector3.ClampMagnitude(this.MoveDir, 1f);
 		this.MoveDir.y = 0f;
@@ -92,8 +92,8 @@ public class WitchMovement : MonoBehaviour
 
 	private void Movement()
 	{
-		float num = 1f;
-		float d = this.MoveSpeed;
+		float moveScale = 1f;
+		float acceleration = this.MoveSpeed;
 		if (this.Grounded)
 		{
 			if (this.justJumped < 0f)
@@ -113,8 +113,8 @@ public class WitchMovement : MonoBehaviour
 			}
 			else
 			{
-				ParticleSystem.EmissionModule emission2 = this.GroundedPart.emission;
-				emission2.enabled = false;
+				ParticleSystem.EmissionModule emission = this.GroundedPart.emission;
+				emission.enabled = false;
 				if (!this.ButtUp)
 				{
 					Vector3 forward = base.transform.forward;
@@ -127,30 +127,30 @@ public class WitchMovement : MonoBehaviour
 		{
 			// In the air, acceleration drops to 0.1 per physics step, a fixed value that ignores
 			// MoveSpeed.
-			d = 0.1f;
-			ParticleSystem.EmissionModule emission3 = this.GroundedPart.emission;
-			emission3.enabled = false;
+			acceleration = 0.1f;
+			ParticleSystem.EmissionModule emission = this.GroundedPart.emission;
+			emission.enabled = false;
 		}
 		if (this.Book.Casting)
 		{
-			d *= 0.2f;
+			acceleration *= 0.2f;
 		}
 		if (this.Sword.Swinging)
 		{
-			d *= 0.01f;
+			acceleration *= 0.01f;
 		}
 		if (this.Bow.Aiming || this.Bomb.Aiming)
 		{
 			// While aiming, input moves the witch at 30% strength.
-			d *= 0.3f;
+			acceleration *= 0.3f;
 		}
-		this.Rb.velocity += this.MoveDir * d * num;
+		this.Rb.velocity += this.MoveDir * acceleration * moveScale;
 		if (!this.OnWall && !this.Grounded && !this.Butting)
 		{
-			Quaternion quaternion = Quaternion.LookRotation(Vector3.up, Vector3.up);
+			Quaternion airRotation = Quaternion.LookRotation(Vector3.up, Vector3.up);
 			if (this.Butting)
 			{
-				quaternion *= Quaternion.Euler(180f, 0f, 0f);
+				airRotation *= Quaternion.Euler(180f, 0f, 0f);
 			}
 		}
 		// OnWall is cleared here, and WallThings runs later in the same step to set it again.
@@ -191,13 +191,13 @@ public class WitchMovement : MonoBehaviour
 		{
 			return;
 		}
-		bool buttonDown = this.rewiredPlayer.GetButtonDown("Jump");
-		bool buttonDown2 = this.rewiredPlayer.GetButtonDown("Fire");
-		bool buttonDown3 = this.rewiredPlayer.GetButtonDown("Water");
-		bool buttonDown4 = this.rewiredPlayer.GetButtonDown("Grass");
+		bool jumpPressed = this.rewiredPlayer.GetButtonDown("Jump");
+		bool firePressed = this.rewiredPlayer.GetButtonDown("Fire");
+		bool waterPressed = this.rewiredPlayer.GetButtonDown("Water");
+		bool grassPressed = this.rewiredPlayer.GetButtonDown("Grass");
 		// Any action button releases the hook. The boost of 4 along the input direction plus 6 up
 		// applies only when there is stick input.
-		if (buttonDown || buttonDown2 || buttonDown3 || buttonDown4)
+		if (jumpPressed || firePressed || waterPressed || grassPressed)
 		{
 			this.Hook.UnHook();
 			if (this.MoveDir != Vector3.zero)
@@ -227,38 +227,38 @@ public class WitchMovement : MonoBehaviour
 			emission.enabled = false;
 			return;
 		}
-		Vector3 vector = this.MoveDir;
-		Vector3 velocity = this.Rb.velocity;
-		velocity.y = 0f;
+		Vector3 probeDir = this.MoveDir;
+		Vector3 flatVelocity = this.Rb.velocity;
+		flatVelocity.y = 0f;
 		// Above a horizontal speed of about 2.24 (squared magnitude 5), the wall probe follows
 		// velocity instead of input. With neither, it probes back toward the last wall.
-		if (velocity.sqrMagnitude > 5f)
+		if (flatVelocity.sqrMagnitude > 5f)
 		{
-			vector = velocity;
+			probeDir = flatVelocity;
 		}
-		if (this.wallNormal != Vector3.zero && vector == Vector3.zero)
+		if (this.wallNormal != Vector3.zero && probeDir == Vector3.zero)
 		{
-			vector = -this.wallNormal;
+			probeDir = -this.wallNormal;
 		}
 		RaycastHit raycastHit;
-		if (vector != Vector3.zero && Physics.SphereCast(base.transform.position, 0.1f, vector.normalized, out raycastHit, 0.5f, this.Ground.GroundLayer))
+		if (probeDir != Vector3.zero && Physics.SphereCast(base.transform.position, 0.1f, probeDir.normalized, out raycastHit, 0.5f, this.Ground.GroundLayer))
 		{
 			// Pull and slide damping apply only from the second contact step, once wallNormal is
 			// known, and not within 0.1 seconds after a wall jump.
 			if (this.wallTimer < 0f && this.wallNormal != Vector3.zero)
 			{
-				Quaternion quaternion = Quaternion.LookRotation(-this.wallNormal, Vector3.up);
-				quaternion *= Quaternion.Euler(-90f, 0f, 0f);
-				this.RotTarget = quaternion;
+				Quaternion wallRotation = Quaternion.LookRotation(-this.wallNormal, Vector3.up);
+				wallRotation *= Quaternion.Euler(-90f, 0f, 0f);
+				this.RotTarget = wallRotation;
 				this.Rb.AddForce(-this.wallNormal * 5f, ForceMode.Impulse);
-				Vector3 velocity2 = this.Rb.velocity;
-				if (velocity2.y < 0f)
+				Vector3 slideVelocity = this.Rb.velocity;
+				if (slideVelocity.y < 0f)
 				{
-					velocity2.y *= 0.975f;
+					slideVelocity.y *= 0.975f;
 				}
-				velocity2.x *= 0.975f;
-				velocity2.z *= 0.975f;
-				this.Rb.velocity = velocity2;
+				slideVelocity.x *= 0.975f;
+				slideVelocity.z *= 0.975f;
+				this.Rb.velocity = slideVelocity;
 			}
 			if (this.lastWallNormal != Vector3.zero && this.lastWallNormal != raycastHit.normal.normalized)
 			{
@@ -273,31 +273,31 @@ public class WitchMovement : MonoBehaviour
 		if (this.wallSuckTimer > 0f && this.wallTimer < 0f)
 		{
 			this.OnWall = true;
-			ParticleSystem.EmissionModule emission2 = this.OnWallPart.emission;
-			emission2.enabled = true;
+			ParticleSystem.EmissionModule emission = this.OnWallPart.emission;
+			emission.enabled = true;
 		}
 		else
 		{
 			this.OnWall = false;
-			ParticleSystem.EmissionModule emission3 = this.OnWallPart.emission;
-			emission3.enabled = false;
+			ParticleSystem.EmissionModule emission = this.OnWallPart.emission;
+			emission.enabled = false;
 		}
 		if (this.Sword.Swinging || this.Bow.Shooting || this.Bomb.Throwing)
 		{
 			return;
 		}
-		Vector3 vector2 = this.MoveDir;
+		Vector3 jumpDir = this.MoveDir;
 		if (this.wallNormal != Vector3.zero)
 		{
-			Quaternion a = Quaternion.LookRotation(this.wallNormal, Vector3.up);
+			Quaternion wallFacing = Quaternion.LookRotation(this.wallNormal, Vector3.up);
 			// If the input points more than 80 degrees away from the wall normal, or there is
 			// none, the jump goes straight off the wall.
-			if (Quaternion.Angle(a, Quaternion.LookRotation(vector2, Vector3.up)) > 80f || vector2 == Vector3.zero)
+			if (Quaternion.Angle(wallFacing, Quaternion.LookRotation(jumpDir, Vector3.up)) > 80f || jumpDir == Vector3.zero)
 			{
-				vector2 = this.wallNormal;
+				jumpDir = this.wallNormal;
 			}
 		}
-		if (vector2 != Vector3.zero && this.wallNormal != Vector3.zero && this.OnWall && this.rewiredPlayer.GetButtonDown("Jump") && !this.rewiredPlayer.GetButton("Duck"))
+		if (jumpDir != Vector3.zero && this.wallNormal != Vector3.zero && this.OnWall && this.rewiredPlayer.GetButtonDown("Jump") && !this.rewiredPlayer.GetButton("Duck"))
 		{
 			this.wallNormal = Vector3.zero;
 			this.Butting = false;
@@ -305,16 +305,16 @@ public class WitchMovement : MonoBehaviour
 			// A negative suck timer and a wallTimer of 0.1 keep OnWall false right after the jump,
 			// so the next probe cannot grab the same wall at once.
 			this.wallSuckTimer = -0.1f;
-			Vector3 vector3 = vector2;
-			vector3.Normalize();
-			vector3.y = 0f;
-			this.Rb.AddForce(vector3 * 9f, ForceMode.VelocityChange);
-			Vector3 velocity3 = this.Rb.velocity;
-			velocity3.y = 8f;
-			this.Rb.velocity = velocity3;
-			Quaternion quaternion2 = Quaternion.LookRotation(vector3, Vector3.up);
-			quaternion2 *= Quaternion.Euler(-70f, 0f, 0f);
-			this.RotTarget = quaternion2;
+			Vector3 pushDir = jumpDir;
+			pushDir.Normalize();
+			pushDir.y = 0f;
+			this.Rb.AddForce(pushDir * 9f, ForceMode.VelocityChange);
+			Vector3 jumpVelocity = this.Rb.velocity;
+			jumpVelocity.y = 8f;
+			this.Rb.velocity = jumpVelocity;
+			Quaternion jumpRotation = Quaternion.LookRotation(pushDir, Vector3.up);
+			jumpRotation *= Quaternion.Euler(-70f, 0f, 0f);
+			this.RotTarget = jumpRotation;
 		}
 	}
 
@@ -375,25 +375,25 @@ public class WitchMovement : MonoBehaviour
 			this.lastWallNormal = Vector3.zero;
 			this.wallNormal = Vector3.zero;
 			this.ButtUp = true;
-			Quaternion quaternion = Quaternion.LookRotation(Vector3.down, Vector3.up);
-			quaternion *= Quaternion.Euler(90f, 0f, 0f);
-			int max = UnityEngine.Random.Range(0, 359);
-			quaternion *= Quaternion.Euler(0f, (float)max, 0f);
-			this.RotTarget = quaternion;
+			Quaternion poundRotation = Quaternion.LookRotation(Vector3.down, Vector3.up);
+			poundRotation *= Quaternion.Euler(90f, 0f, 0f);
+			int yaw = UnityEngine.Random.Range(0, 359);
+			poundRotation *= Quaternion.Euler(0f, (float)yaw, 0f);
+			this.RotTarget = poundRotation;
 			this.Butting = true;
 			velocity *= 0.2f;
 			this.Rb.velocity = velocity;
 		}
-		bool flag = this.rewiredPlayer.GetButton("Duck");
-		if (flag && this.Grounded)
+		bool duckHeld = this.rewiredPlayer.GetButton("Duck");
+		if (duckHeld && this.Grounded)
 		{
-			Vector3 velocity2 = this.Rb.velocity;
-			velocity2 *= 0.925f;
-			this.Rb.velocity = velocity2;
+			Vector3 duckVelocity = this.Rb.velocity;
+			duckVelocity *= 0.925f;
+			this.Rb.velocity = duckVelocity;
 		}
 		if (this.DummyWitch != null && this.Grounded && !this.ButtUp)
 		{
-			this.DummyWitch.DuckToggle(flag);
+			this.DummyWitch.DuckToggle(duckHeld);
 		}
 	}
 
@@ -424,33 +424,33 @@ public class WitchMovement : MonoBehaviour
 			this.ButtUp = false;
 			Vector3 velocity = this.Rb.velocity;
 			velocity.y = 10.5f;
-			float d = 2f;
+			float push = 2f;
 			// Jumping within 0.5 seconds after a pound gives a stronger horizontal push: 3 instead
 			// of 2.
 			if (this.justButted > 0f)
 			{
-				d = 3f;
+				push = 3f;
 			}
 			this.Rb.velocity = velocity;
-			this.Rb.AddForce(this.MoveDir * d, ForceMode.VelocityChange);
+			this.Rb.AddForce(this.MoveDir * push, ForceMode.VelocityChange);
 			if (this.MoveDir != Vector3.zero)
 			{
-				Quaternion quaternion = Quaternion.LookRotation(this.MoveDir, Vector3.up);
-				quaternion *= Quaternion.Euler(-90f, 0f, 0f);
-				this.RotTarget = quaternion;
+				Quaternion jumpRotation = Quaternion.LookRotation(this.MoveDir, Vector3.up);
+				jumpRotation *= Quaternion.Euler(-90f, 0f, 0f);
+				this.RotTarget = jumpRotation;
 			}
 		}
 	}
 
 	private void LegRotation()
 	{
-		float d = this.Rb.velocity.sqrMagnitude * 20f;
+		float spinSpeed = this.Rb.velocity.sqrMagnitude * 20f;
 		if (!this.Grounded)
 		{
-			d += 150f;
+			spinSpeed += 150f;
 		}
-		d = Mathf.Clamp(d, 0f, 500f);
-		this.SlimeSpin.Rotate(Vector3.up * d * Time.deltaTime, Space.Self);
+		spinSpeed = Mathf.Clamp(spinSpeed, 0f, 500f);
+		this.SlimeSpin.Rotate(Vector3.up * spinSpeed * Time.deltaTime, Space.Self);
 		// The bob height shrinks with speed: 0.7 when still, about 0.3 at speed 1.
 		this.headBobHeight = 0.2f + 0.5f / (1f + this.Rb.velocity.sqrMagnitude * 2f);
 		if (this.PlayerControl)
@@ -480,7 +480,7 @@ public class WitchMovement : MonoBehaviour
 
 	private void WitchRotation()
 	{
-		float num = 10f;
+		float turnRate = 10f;
 		if (this.Sword.Swinging || this.Bow.Shooting || this.Bomb.Throwing)
 		{
 			return;
@@ -492,11 +492,11 @@ public class WitchMovement : MonoBehaviour
 		}
 		if (!this.Grounded && !this.OnWall && !this.ButtUp && this.Rb.velocity.sqrMagnitude > 1f)
 		{
-			Quaternion quaternion = Quaternion.LookRotation(this.Rb.velocity);
-			quaternion *= Quaternion.Euler(-90f, 0f, 0f);
+			Quaternion flightRotation = Quaternion.LookRotation(this.Rb.velocity);
+			flightRotation *= Quaternion.Euler(-90f, 0f, 0f);
 			// A rate of 0.69 gives a half-life of about one second as the witch turns toward the
 			// flight direction.
-			this.RotTarget = Quaternion.Slerp(this.RotTarget, quaternion, 1f - Mathf.Exp(-0.69f * Time.deltaTime));
+			this.RotTarget = Quaternion.Slerp(this.RotTarget, flightRotation, 1f - Mathf.Exp(-0.69f * Time.deltaTime));
 		}
 		Quaternion rotTarget = this.RotTarget;
 		if (this.Hook.Hooked)
@@ -504,7 +504,7 @@ public class WitchMovement : MonoBehaviour
 			rotTarget = Quaternion.LookRotation(base.transform.position - this.Hook.CurrentHook.position, Vector3.up);
 			rotTarget *= Quaternion.Euler(90f, 0f, 0f);
 		}
-		base.transform.rotation = Quaternion.Slerp(base.transform.rotation, rotTarget, 1f - Mathf.Exp(-num * Time.deltaTime));
+		base.transform.rotation = Quaternion.Slerp(base.transform.rotation, rotTarget, 1f - Mathf.Exp(-turnRate * Time.deltaTime));
 	}
 
 	private void DropMarking()
