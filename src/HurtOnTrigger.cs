@@ -26,13 +26,13 @@ public class HurtOnTrigger : MonoBehaviour
     {
         if (other.gameObject.CompareTag("BulletDodge"))
         {
-            Flammable component = other.GetComponent<Flammable>();
-            if (component != null)
+            Flammable flammable = other.GetComponent<Flammable>();
+            if (flammable != null)
             {
                 // Sets the dust timer and turns on dust emission. Nothing else happens to a
                 // "BulletDodge" collider unless it is also a hit.
-                component.DustTimer = 0.3f;
-                ParticleSystem.EmissionModule emission = component.DustPart.emission;
+                flammable.DustTimer = 0.3f;
+                ParticleSystem.EmissionModule emission = flammable.DustPart.emission;
                 emission.enabled = true;
             }
         }
@@ -40,26 +40,26 @@ public class HurtOnTrigger : MonoBehaviour
         {
             return;
         }
-        Rigidbody component2 = other.gameObject.GetComponent<Rigidbody>();
-        if (component2 != null)
+        Rigidbody body = other.gameObject.GetComponent<Rigidbody>();
+        if (body != null)
         {
             // The height difference is dropped, so the push is horizontal: an offset of (3, 5, 4)
             // becomes (0.6, 0, 0.8) × 100 as an impulse.
-            Vector3 vector = component2.position - base.transform.position;
-            vector.y = 0f;
-            component2.AddForceAtPosition(vector.normalized * 100f, base.transform.position, ForceMode.Impulse);
+            Vector3 push = body.position - base.transform.position;
+            push.y = 0f;
+            body.AddForceAtPosition(push.normalized * 100f, base.transform.position, ForceMode.Impulse);
         }
-        Health component3 = other.gameObject.GetComponent<Health>();
-        if (component3 != null)
+        Health health = other.gameObject.GetComponent<Health>();
+        if (health != null)
         {
-            component3.RecieveDamage(this.Damage);
+            health.RecieveDamage(this.Damage);
         }
         if (this.Flammable)
         {
-            Flammable component4 = other.gameObject.GetComponent<Flammable>();
-            if (component4 != null)
+            Flammable flammable = other.gameObject.GetComponent<Flammable>();
+            if (flammable != null)
             {
-                component4.StartBurn();
+                flammable.StartBurn();
             }
         }
         if (this.DestroyOnHit)
