@@ -29,9 +29,9 @@ public class LegStepper : MonoBehaviour
             }
             // Frame-rate independent smoothing: at 60 fps, 1 - e^(-0.75) ≈ 0.53 of the remaining
             // gap closes each frame.
-            float num = 1f - Mathf.Exp(-45f * Time.deltaTime);
-            this.legTransform.position = Vector3.Lerp(this.legTransform.position, this.SpecialTarget.position, num);
-            this.legTransform.rotation = Quaternion.Lerp(this.legTransform.rotation, this.SpecialTarget.rotation, num);
+            float smoothing = 1f - Mathf.Exp(-45f * Time.deltaTime);
+            this.legTransform.position = Vector3.Lerp(this.legTransform.position, this.SpecialTarget.position, smoothing);
+            this.legTransform.rotation = Quaternion.Lerp(this.legTransform.rotation, this.SpecialTarget.rotation, smoothing);
             return;
         }
         // Snaps home when more than 10 units away, even during a step.
@@ -66,7 +66,7 @@ public class LegStepper : MonoBehaviour
         // The next step threshold varies from 0.5x to 2x: with wantStepAtDistance 1 it triggers
         // between 0.5 and 2 units. The duration varies ±20%.
         this.maxDist = this.wantStepAtDistance * UnityEngine.Random.Range(0.5f, 2f);
-        this.md = this.moveDuration * UnityEngine.Random.Range(0.8f, 1.2f);
+        this.stepDuration = this.moveDuration * UnityEngine.Random.Range(0.8f, 1.2f);
         this.coroutine = this.Move();
         base.StartCoroutine(this.coroutine);
         this.MakeSound(this.StepSound, false);
@@ -102,24 +102,24 @@ public class LegStepper : MonoBehaviour
         this.Moving = true;
         Vector3 startPoint = this.legTransform.position;
         Quaternion startRot = this.legTransform.rotation;
-        Vector3 vector = this.homeTransform.position - this.legTransform.position;
+        Vector3 toHome = this.homeTransform.position - this.legTransform.position;
         // The landing point overshoots home along the old-to-home direction, scaled by
         // wantStepAtDistance * stepOvershootFraction and flattened to horizontal.
-        float num = this.wantStepAtDistance * this.stepOvershootFraction;
-        Vector3 vector2 = vector * num;
-        vector2 = Vector3.ProjectOnPlane(vector2, Vector3.up);
-        Vector3 vector3 = this.homeTransform.position + vector2;
-        vector3 = this.RayMess(vector3);
+        float overshoot = this.wantStepAtDistance * this.stepOvershootFraction;
+        Vector3 overshootOffset = toHome * overshoot;
+        overshootOffset = Vector3.ProjectOnPlane(overshootOffset, Vector3.up);
+        Vector3 landingPoint = this.homeTransform.position + overshootOffset;
+        landingPoint = this.RayMess(landingPoint);
         // A nonzero TargetPoint overrides the landing point. Vector3.zero means none, so a target
         // at the world origin can't be used.
         if (this.TargetPoint != Vector3.zero)
         {
-            vector3 = this.TargetPoint;
+            landingPoint = this.TargetPoint;
         }
-        Vector3 centerPoint = (startPoint + vector3) / 2f;
+        Vector3 centerPoint = (startPoint + landingPoint) / 2f;
         // The arc apex is raised along home's up by two thirds of the step length: a 3-unit step
         // peaks 2 units above the midpoint.
-        centerPoint += this.homeTransform.up * Vector3.Distance(startPoint, vector3) / 1.5f;
+        centerPoint += this.homeTransform.up * Vector3.Distance(startPoint, landingPoint) / 1.5f;
         float timeElapsed = 0f;
         do
         {
@@ -128,29 +128,29 @@ public class LegStepper : MonoBehaviour
                 yield break;
             }
             timeElapsed += Time.deltaTime;
-            float num2 = timeElapsed / this.md;
+            float progress = timeElapsed / this.stepDuration;
             // Velocity × 0.0777 leads the target ahead of home, capped at 1 unit. Below 0.25
             // (about 3.2 units/s), under player control with LegDown, the ground-snapped point is
             // used instead.
-            Vector3 vector4 = this.rb.velocity * 0.0777f;
-            Vector3 target = this.homeTransform.position + Vector3.ClampMagnitude(vector4, 1f);
-            if (this.witchMove != null && this.witchMove.PlayerControl && this.witchMove.LegDown && vector4.magnitude < 0.25f)
+            Vector3 lead = this.rb.velocity * 0.0777f;
+            Vector3 target = this.homeTransform.position + Vector3.ClampMagnitude(lead, 1f);
+            if (this.witchMove != null && this.witchMove.PlayerControl && this.witchMove.LegDown && lead.magnitude < 0.25f)
             {
-                target = vector3;
+                target = landingPoint;
             }
-            Vector3 normalized = this.centerTransform.position - this.legTransform.position;
+            Vector3 toCenter = this.centerTransform.position - this.legTransform.position;
             if (this.TargetPoint != Vector3.zero)
             {
                 target = this.TargetPoint;
-                normalized = this.centerTransform.position - this.TargetPoint;
+                toCenter = this.centerTransform.position - this.TargetPoint;
             }
-            Quaternion b = Quaternion.LookRotation(normalized, base.transform.parent.up);
+            Quaternion targetRot = Quaternion.LookRotation(toCenter, base.transform.parent.up);
             // Quadratic Bezier through startPoint, centerPoint and target.
-            this.legTransform.position = Vector3.Lerp(Vector3.Lerp(startPoint, centerPoint, num2), Vector3.Lerp(centerPoint, target, num2), num2);
-            this.legTransform.rotation = Quaternion.Slerp(startRot, b, num2);
+            this.legTransform.position = Vector3.Lerp(Vector3.Lerp(startPoint, centerPoint, progress), Vector3.Lerp(centerPoint, target, progress), progress);
+            this.legTransform.rotation = Quaternion.Slerp(startRot, targetRot, progress);
             yield return null;
         }
-        while (timeElapsed < this.md);
+        while (timeElapsed < this.stepDuration);
         this.Moving = false;
         this.MakeSound(this.StopSound, false);
         yield break;
@@ -184,8 +184,8 @@ public class LegStepper : MonoBehaviour
             // With no ground hit, it falls back to 0.5 below the body, moved a quarter of the way
             // toward home.
             result = this.witchMove.transform.position - this.witchMove.transform.up * 0.5f;
-            Vector3 vector = result - this.homeTransform.position;
-            result -= vector * 0.25f;
+            Vector3 fromHome = result - this.homeTransform.position;
+            result -= fromHome * 0.25f;
         }
         return result;
     }
@@ -265,7 +265,7 @@ public class LegStepper : MonoBehaviour
     [SerializeField]
     private float moveDuration;
 
-    private float md;
+    private float stepDuration;
 
     [SerializeField]
     private float stepOvershootFraction;
