@@ -58,8 +58,8 @@ public class WitchAnimation : MonoBehaviour
 		}
 		else if (this.RollDust.emission.enabled)
 		{
-			ParticleSystem.EmissionModule emission2 = this.RollDust.emission;
-			emission2.enabled = false;
+			ParticleSystem.EmissionModule emission = this.RollDust.emission;
+			emission.enabled = false;
 			base.gameObject.tag = "BulletHit";
 		}
 	}
@@ -67,10 +67,10 @@ public class WitchAnimation : MonoBehaviour
 	public void StartOpenBookAnimation()
 	{
 		this.showingBook = true;
-		Vector3 vector = Camera.main.transform.forward;
-		vector.y = 0f;
+		Vector3 cameraForward = Camera.main.transform.forward;
+		cameraForward.y = 0f;
 		// The witch turns to face the camera: the flattened camera forward is negated.
-		Quaternion rotTarget = Quaternion.LookRotation(-vector);
+		Quaternion rotTarget = Quaternion.LookRotation(-cameraForward);
 		base.GetComponent<WitchMovement>().RotTarget = rotTarget;
 	}
 
