@@ -165,15 +165,14 @@ public class WitchHealth : MonoBehaviour
 			}
 			// A horizontal offset of up to one unit, so repeated respawns at the boat do not stack
 			// in one spot. After y is zeroed its length can be below 1.
-			Vector3 a = UnityEngine.Random.insideUnitSphere.normalized;
-			a.y = 0f;
-			Vector3 b = this.startPos;
+			Vector3 spawnOffset = UnityEngine.Random.insideUnitSphere.normalized;
+			spawnOffset.y = 0f;
 			// The start position is always set first; a boat spawn point overrides it when a Boat
 			// is assigned.
-			base.transform.position = b;
+			base.transform.position = this.startPos;
 			if (this.Boat != null)
 			{
-				base.transform.position = this.Boat.SpawnPoint.position + a;
+				base.transform.position = this.Boat.SpawnPoint.position + spawnOffset;
 			}
 			if (this.WitchMove.Rb != null)
 			{
@@ -230,9 +229,9 @@ public class WitchHealth : MonoBehaviour
 		{
 			return;
 		}
-		foreach (GameObject gameObject in this.Hearts)
+		foreach (GameObject heart in this.Hearts)
 		{
-			gameObject.SetActive(false);
+			heart.SetActive(false);
 		}
 	}
 
