@@ -11,13 +11,13 @@ public class GS_AltCannon : GS_SliderBase
 
     protected override void OnSliderValueChange()
     {
-        SetMusicVolume();
+        SetCannonAltRot();
     }
 
     /// <summary>
     /// Writes the whole slider position, unscaled, into cannonAltRot.
     /// </summary>
-    void SetMusicVolume()
+    void SetCannonAltRot()
     {
         slider.value = Value;
         GameControl.control.cannonAltRot = Value;

@@ -14,10 +14,10 @@ public class GS_CameraSmooth : GS_SliderBase
 
     protected override void OnSliderValueChange()
     {
-        SetVsync();
+        SetCameraSmooth();
     }
 
-    void SetVsync()
+    void SetCameraSmooth()
     {
         slider.value = Value;
         // Any non-zero position counts as on.

@@ -12,11 +12,11 @@ public class GS_GoodVibrations : GS_SliderBase
 
     protected override void OnSliderValueChange()
     {
-        SetMusicVolume();
+        SetGoodVibrations();
 
     }
 
-    void SetMusicVolume()
+    void SetGoodVibrations()
     {
         slider.value = Value;
         GameControl.control.goodVibrations = Value / 20f;

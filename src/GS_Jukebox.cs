@@ -11,13 +11,13 @@ public class GS_Jukebox : GS_SliderBase
 
     protected override void OnSliderValueChange()
     {
-        SetMusicVolume();
+        SetJukebox();
     }
 
     /// <summary>
     /// Stores the slider position unscaled in jukeBox.
     /// </summary>
-    void SetMusicVolume()
+    void SetJukebox()
     {
         slider.value = Value;
         GameControl.control.jukeBox = Value;

@@ -13,10 +13,10 @@ public class GS_MSAA : GS_SliderBase
 
     protected override void OnSliderValueChange()
     {
-        SetMSAAFPS();
+        SetMSAA();
     }
 
-    void SetMSAAFPS()
+    void SetMSAA()
     {
         slider.value = Value;
         GameControl.control.MSAA = Value;

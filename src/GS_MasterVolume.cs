@@ -12,10 +12,10 @@ public class GS_MasterVolume : GS_SliderBase
     
     protected override void OnSliderValueChange()
     {
-        SetMusicVolume();
+        SetMasterVolume();
     }
 
-    void SetMusicVolume()
+    void SetMasterVolume()
     {
         slider.value = Value;
         GameControl.control.masterVol = Value / 10f;
