@@ -179,8 +179,7 @@ public class WareControl : MonoBehaviour
         }
         if (showClock)
         {
-            var t1 = clockTimer.ToString("F3");
-            ClockText.text = t1;
+            ClockText.text = clockTimer.ToString("F3");
         }
         else
         {
@@ -285,18 +284,18 @@ public class WareControl : MonoBehaviour
     }
 
     [PunRPC]
-    private void RPCSyncEvent(int i)
+    private void RPCSyncEvent(int eventnr)
     {
-        if (selectedEvent == i)
+        if (selectedEvent == eventnr)
         {
             return;
         }
-        if (i < 0 || i >= Events.Length)
+        if (eventnr < 0 || eventnr >= Events.Length)
         {
             return;
         }
         Stats.ShowStats = false;
-        selectedEvent = i;
+        selectedEvent = eventnr;
         CurrentState = State.Event;
         currentEvent = Events[selectedEvent].GetComponent<WareEvent>();
         currentEvent.StartEvent();
@@ -325,21 +324,21 @@ public class WareControl : MonoBehaviour
         CurrentState = State.Stats;
         winnerString = "";
         // Score 9999 marks a car that did not finish; those get no points.
-        var d = GameObject.Find("Dummies").GetComponentsInChildren<DummyCar>(true);
-        List<DummyCar> dd = new List<DummyCar>();
-        for (int i = 0; i < d.Length; i++)
+        var dummies = GameObject.Find("Dummies").GetComponentsInChildren<DummyCar>(true);
+        List<DummyCar> finishers = new List<DummyCar>();
+        for (int i = 0; i < dummies.Length; i++)
         {
-            var dum = d[i];
-            if (d[i].Score != 9999f)
+            var dum = dummies[i];
+            if (dummies[i].Score != 9999f)
             {
-                var score = d[i].Score;
-                dd.Add(d[i]);
+                var score = dummies[i].Score;
+                finishers.Add(dummies[i]);
             }
         }
         // Lowest time first; points are 10, 8, 6.4, 5.12 and so on, each 80% of the one before.
-        dd = dd.OrderBy(w => w.Score).ToList();
+        finishers = finishers.OrderBy(w => w.Score).ToList();
         float points = 10f;
-        foreach (var t in dd)
+        foreach (var t in finishers)
         {
             t.NewWarePoints = points;
             t.WarePoints = t.WarePoints + points;
