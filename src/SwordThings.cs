@@ -85,11 +85,11 @@ public class SwordThings : MonoBehaviour
 		
 		legs = witchMove.GetComponentsInChildren<LegStepper>();
 		
-		var emission = PreSwingPart.emission;
-		emission.enabled = false;
+		var preSwingEmission = PreSwingPart.emission;
+		preSwingEmission.enabled = false;
 		
-		var emission2 = SwingPart.emission;
-		emission2.enabled = false;
+		var swingEmission = SwingPart.emission;
+		swingEmission.enabled = false;
 		
 		botAttackTimer = Random.Range(0.45f, 0.85f);
 	}
@@ -160,9 +160,9 @@ public class SwordThings : MonoBehaviour
 				// Frame-rate independent smoothing: at 20 per second and a 0.02 s step, blend is
 				// about 0.33 of the remaining turn each step.
 				float blend = 1f-Mathf.Exp(-20*Time.deltaTime);
-				var q = Quaternion.LookRotation(swingDir, Vector3.up);
-				witchMove.transform.rotation = Quaternion.Lerp(witchMove.transform.rotation, q, blend);
-				witchMove.RotTarget = q;
+				var swingFacing = Quaternion.LookRotation(swingDir, Vector3.up);
+				witchMove.transform.rotation = Quaternion.Lerp(witchMove.transform.rotation, swingFacing, blend);
+				witchMove.RotTarget = swingFacing;
 				
 				AttackTimer+=Time.deltaTime;
 				// The first 0.15 s is the wind-up: the sword snaps (rate 1000) to the held pose
@@ -195,8 +195,8 @@ public class SwordThings : MonoBehaviour
 					if(swingStart)
 					{
 						ActiveSwing = true;
-						witchMove.transform.rotation = q;
-						witchMove.RotTarget = q;
+						witchMove.transform.rotation = swingFacing;
+						witchMove.RotTarget = swingFacing;
 						// Lunge speed is 5.2 at the minimum charge and 6 at the maximum.
 						float addForce = 5f + attackForce * 2;
 						witchMove.Rb.AddForce(swingDir * addForce, ForceMode.VelocityChange);
@@ -205,11 +205,11 @@ public class SwordThings : MonoBehaviour
 						witchMove.ResetWallThings();
 						swingStart = false;
 						
-						var emission = SwingPart.emission;
-						emission.enabled = true;
+						var swingEmission = SwingPart.emission;
+						swingEmission.enabled = true;
 						
-						var emission2 = PreSwingPart.emission;
-						emission2.enabled = false;
+						var preSwingEmission = PreSwingPart.emission;
+						preSwingEmission.enabled = false;
 						
 						LaunchSound.Play();
 					}
@@ -460,8 +460,8 @@ public class SwordThings : MonoBehaviour
 		
 		LoadSound.Play();
 		
-		var emission = PreSwingPart.emission;
-		emission.enabled = true;
+		var preSwingEmission = PreSwingPart.emission;
+		preSwingEmission.enabled = true;
 		
 	}
 	/// <summary>
@@ -652,8 +652,8 @@ public class SwordThings : MonoBehaviour
 		CurrentState = State.Idle;
 		ActiveSwing = false;
 		Swinging = false;
-		var emission = SwingPart.emission;
-		emission.enabled = false;
+		var swingEmission = SwingPart.emission;
+		swingEmission.enabled = false;
 		
 		if(swordedLeg != null)
 		{
