@@ -60,10 +60,10 @@ public class BowThings : MonoBehaviour
         this.legs = this.witchMove.GetComponentsInChildren<LegStepper>();
         // Both particle systems start with emission off and are switched on only while loading or
         // launching.
-        ParticleSystem.EmissionModule emission = this.LoadPart.emission;
-        emission.enabled = false;
-        ParticleSystem.EmissionModule emission2 = this.LaunchPart.emission;
-        emission2.enabled = false;
+        ParticleSystem.EmissionModule loadEmission = this.LoadPart.emission;
+        loadEmission.enabled = false;
+        ParticleSystem.EmissionModule launchEmission = this.LaunchPart.emission;
+        launchEmission.enabled = false;
         // The aim line is moved to the "TempDad" object so it does not inherit the witch's
         // rotation; because of this it must be destroyed explicitly in OnDestroy.
         this.AimLine.transform.parent = GameObject.FindWithTag("TempDad").transform;
@@ -105,9 +105,9 @@ public class BowThings : MonoBehaviour
         {
             return;
         }
-        bool button = this.rewiredPlayer.GetButton("SwordLeft");
-        bool button2 = this.rewiredPlayer.GetButton("SwordUp");
-        bool button3 = this.rewiredPlayer.GetButton("SwordRight");
+        bool leftHeld = this.rewiredPlayer.GetButton("SwordLeft");
+        bool upHeld = this.rewiredPlayer.GetButton("SwordUp");
+        bool rightHeld = this.rewiredPlayer.GetButton("SwordRight");
         // With no movement input the aim falls back to the facing direction flattened onto the
         // ground plane.
         this.aimDir = this.witchMove.MoveDir.normalized;
@@ -117,12 +117,12 @@ public class BowThings : MonoBehaviour
             this.aimDir.y = 0f;
         }
         this.AimLine.transform.position = base.transform.position;
-        Quaternion b = Quaternion.LookRotation(this.aimDir, Vector3.up);
+        Quaternion aimRotation = Quaternion.LookRotation(this.aimDir, Vector3.up);
         if (this.CurrentState != State.Attack)
         {
             // A lerp factor of 10 is far above 1, so the aim line snaps to the aim rotation every
             // frame except during an attack.
-            this.AimLine.transform.rotation = Quaternion.Lerp(this.AimLine.transform.rotation, b, 10f);
+            this.AimLine.transform.rotation = Quaternion.Lerp(this.AimLine.transform.rotation, aimRotation, 10f);
         }
         // A negative swing count blocks firing, but a count of exactly zero still lets one shot
         // through, which then makes it negative.
@@ -135,7 +135,7 @@ public class BowThings : MonoBehaviour
         {
             return;
         }
-        if (button)
+        if (leftHeld)
         {
             this.AimLine.SetActive(true);
             GameControl.control.botTest = false;
@@ -151,7 +151,7 @@ public class BowThings : MonoBehaviour
             this.bowLeftTimer = 0f;
             this.bowUpTimer = 0f;
         }
-        if (button2)
+        if (upHeld)
         {
             this.AimLine.SetActive(true);
             this.CurrentState = State.Up;
@@ -166,7 +166,7 @@ public class BowThings : MonoBehaviour
             this.bowLeftTimer = 0f;
             this.bowUpTimer = 0f;
         }
-        if (button3)
+        if (rightHeld)
         {
             this.AimLine.SetActive(true);
             this.CurrentState = State.Right;
@@ -182,7 +182,7 @@ public class BowThings : MonoBehaviour
             this.bowUpTimer = 0f;
         }
         // The line hides only when no bow button is held at all.
-        if (!button3 && !button2 && !button)
+        if (!rightHeld && !upHeld && !leftHeld)
         {
             this.AimLine.SetActive(false);
         }
@@ -194,9 +194,9 @@ public class BowThings : MonoBehaviour
     /// </summary>
     private void BowMovement()
     {
-        Transform bowMesh = this.BowIdlePoint;
-        float num = 30f;
-        float num2 = 30f;
+        Transform targetPoint = this.BowIdlePoint;
+        float posRate = 30f;
+        float rotRate = 30f;
         switch (this.CurrentState)
         {
             case State.Idle:
@@ -205,19 +205,19 @@ public class BowThings : MonoBehaviour
                 this.Aiming = false;
                 break;
             case State.Left:
-                bowMesh = this.BowLoadedStraightPoint;
+                targetPoint = this.BowLoadedStraightPoint;
                 this.AttackTimer = 0f;
                 this.Shooting = false;
                 this.Aiming = true;
                 break;
             case State.Up:
-                bowMesh = this.BowLoadedHighPoint;
+                targetPoint = this.BowLoadedHighPoint;
                 this.AttackTimer = 0f;
                 this.Shooting = false;
                 this.Aiming = true;
                 break;
             case State.Right:
-                bowMesh = this.BowLoadedUpPoint;
+                targetPoint = this.BowLoadedUpPoint;
                 this.AttackTimer = 0f;
                 this.Shooting = false;
                 this.Aiming = true;
@@ -228,87 +228,87 @@ public class BowThings : MonoBehaviour
                 // 1 - exp(-k*dt) gives the same smoothing at any frame rate; with k = 20 and dt =
                 // 1/60 the factor is about 0.28.
                 float t = 1f - Mathf.Exp(-20f * Time.deltaTime);
-                Quaternion b = Quaternion.LookRotation(this.swingDir, Vector3.up);
-                this.witchMove.transform.rotation = Quaternion.Lerp(this.witchMove.transform.rotation, b, t);
-                this.witchMove.RotTarget = b;
+                Quaternion swingFacing = Quaternion.LookRotation(this.swingDir, Vector3.up);
+                this.witchMove.transform.rotation = Quaternion.Lerp(this.witchMove.transform.rotation, swingFacing, t);
+                this.witchMove.RotTarget = swingFacing;
                 this.AttackTimer += Time.deltaTime;
                 // During the first 0.15 s the bow eases in fast (rate 100) as the load-up; the
                 // shot is released on the first frame past that.
                 if (this.AttackTimer < 0.15f)
                 {
-                    num = 100f;
-                    num2 = 100f;
+                    posRate = 100f;
+                    rotRate = 100f;
                 }
                 else if (this.bowStart)
                 {
                     this.Aiming = false;
-                    this.witchMove.transform.rotation = b;
-                    this.witchMove.RotTarget = b;
+                    this.witchMove.transform.rotation = swingFacing;
+                    this.witchMove.RotTarget = swingFacing;
                     this.witchMove.ResetWallThings();
                     // Recoil pushes the witch backwards, opposite to the shot direction.
                     this.witchMove.Rb.AddForce(this.swingDir * -100f, ForceMode.Impulse);
                     this.bowStart = false;
-                    ParticleSystem.EmissionModule emission = this.LaunchPart.emission;
-                    emission.enabled = true;
-                    ParticleSystem.EmissionModule emission2 = this.LoadPart.emission;
-                    emission2.enabled = false;
+                    ParticleSystem.EmissionModule launchEmission = this.LaunchPart.emission;
+                    launchEmission.enabled = true;
+                    ParticleSystem.EmissionModule loadEmission = this.LoadPart.emission;
+                    loadEmission.enabled = false;
                     this.LaunchSound.Play();
-                    Vector3 vector = this.swingDir;
-                    float num3 = 40f;
+                    Vector3 shotDir = this.swingDir;
+                    float shotSpeed = 40f;
                     switch (this.shootkind)
                     {
                         case 0:
                         {
                             // Straight shot: slight lift and the full speed of 40.
-                            vector += Vector3.up * 0.05f;
-                            GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.BonusArrowStraight, this.shootPos, b);
+                            shotDir += Vector3.up * 0.05f;
+                            GameObject bonusArrows = UnityEngine.Object.Instantiate<GameObject>(this.BonusArrowStraight, this.shootPos, swingFacing);
                             // Bonus arrow groups are destroyed after 20 s; the single main arrow
                             // has no timer here.
-                            UnityEngine.Object.Destroy(gameObject2, 20f);
-                            Arrow[] componentsInChildren2 = gameObject2.GetComponentsInChildren<Arrow>();
-                            for (int j = 0; j < componentsInChildren2.Length; j++)
+                            UnityEngine.Object.Destroy(bonusArrows, 20f);
+                            Arrow[] bonusArrowList = bonusArrows.GetComponentsInChildren<Arrow>();
+                            for (int j = 0; j < bonusArrowList.Length; j++)
                             {
-                                Arrow arrow3 = componentsInChildren2[j];
-                                arrow3.IgnoreThisColli = this.PlayerColli;
-                                arrow3.Velocity = arrow3.transform.forward * num3;
+                                Arrow bonusArrow = bonusArrowList[j];
+                                bonusArrow.IgnoreThisColli = this.PlayerColli;
+                                bonusArrow.Velocity = bonusArrow.transform.forward * shotSpeed;
                             }
-                            Arrow component2 = UnityEngine.Object.Instantiate<GameObject>(this.Arrow, this.shootPos, b).GetComponent<Arrow>();
-                            component2.IgnoreThisColli = this.PlayerColli;
-                            component2.Velocity = vector * num3;
+                            Arrow mainArrow = UnityEngine.Object.Instantiate<GameObject>(this.Arrow, this.shootPos, swingFacing).GetComponent<Arrow>();
+                            mainArrow.IgnoreThisColli = this.PlayerColli;
+                            mainArrow.Velocity = shotDir * shotSpeed;
                             break;
                         }
                         case 1:
                         {
-                            vector += Vector3.up * 0.5f;
+                            shotDir += Vector3.up * 0.5f;
                             // High shot: more lift and 75% speed, 40 * 0.75 = 30.
-                            num3 *= 0.75f;
-                            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.BonusArrowHigh, this.shootPos, b);
-                            UnityEngine.Object.Destroy(gameObject, 20f);
-                            Arrow[] componentsInChildren = gameObject.GetComponentsInChildren<Arrow>();
-                            for (int i = 0; i < componentsInChildren.Length; i++)
+                            shotSpeed *= 0.75f;
+                            GameObject bonusArrows = UnityEngine.Object.Instantiate<GameObject>(this.BonusArrowHigh, this.shootPos, swingFacing);
+                            UnityEngine.Object.Destroy(bonusArrows, 20f);
+                            Arrow[] bonusArrowList = bonusArrows.GetComponentsInChildren<Arrow>();
+                            for (int i = 0; i < bonusArrowList.Length; i++)
                             {
-                                Arrow arrow2 = componentsInChildren[i];
-                                arrow2.IgnoreThisColli = this.PlayerColli;
-                                arrow2.Velocity = arrow2.transform.forward * num3;
+                                Arrow bonusArrow = bonusArrowList[i];
+                                bonusArrow.IgnoreThisColli = this.PlayerColli;
+                                bonusArrow.Velocity = bonusArrow.transform.forward * shotSpeed;
                             }
-                            Arrow component = UnityEngine.Object.Instantiate<GameObject>(this.Arrow, this.shootPos, b).GetComponent<Arrow>();
-                            component.IgnoreThisColli = this.PlayerColli;
-                            component.Velocity = vector * num3;
+                            Arrow mainArrow = UnityEngine.Object.Instantiate<GameObject>(this.Arrow, this.shootPos, swingFacing).GetComponent<Arrow>();
+                            mainArrow.IgnoreThisColli = this.PlayerColli;
+                            mainArrow.Velocity = shotDir * shotSpeed;
                             break;
                         }
                         case 2:
                         {
-                            vector += Vector3.up * 1.25f;
+                            shotDir += Vector3.up * 1.25f;
                             // Bomb shot speed depends on the held force: 10 * (0.75 + force), so
                             // 7.5 at no hold up to 17.5 at a full second.
-                            num3 = 10f * (0.75f + this.attackForce);
-                            Arrow arrow = UnityEngine.Object.Instantiate<GameObject>(this.BombArrow, this.shootPos, b).GetComponent<Arrow>();
-                            arrow.Gravity = 1f;
-                            arrow.IgnoreThisColli = this.PlayerColli;
+                            shotSpeed = 10f * (0.75f + this.attackForce);
+                            Arrow bombArrow = UnityEngine.Object.Instantiate<GameObject>(this.BombArrow, this.shootPos, swingFacing).GetComponent<Arrow>();
+                            bombArrow.Gravity = 1f;
+                            bombArrow.IgnoreThisColli = this.PlayerColli;
                             // The direction is normalized here, so the upward lift changes the
                             // angle but not the speed; the other kinds keep the longer
                             // unnormalized vector.
-                            arrow.Velocity = vector.normalized * num3;
+                            bombArrow.Velocity = shotDir.normalized * shotSpeed;
                             break;
                         }
                     }
@@ -316,13 +316,13 @@ public class BowThings : MonoBehaviour
                 switch (this.shootkind)
                 {
                     case 0:
-                        bowMesh = this.BowLoadedStraightPoint;
+                        targetPoint = this.BowLoadedStraightPoint;
                         break;
                     case 1:
-                        bowMesh = this.BowLoadedHighPoint;
+                        targetPoint = this.BowLoadedHighPoint;
                         break;
                     case 2:
-                        bowMesh = this.BowLoadedUpPoint;
+                        targetPoint = this.BowLoadedUpPoint;
                         break;
                 }
                 // The attack ends 0.05 s after launch, at 0.2 s, which returns the state to Idle.
@@ -334,10 +334,10 @@ public class BowThings : MonoBehaviour
             }
         }
         // Idle and aiming use rate 30; only the load-up uses 100.
-        float t2 = 1f - Mathf.Exp(-num * Time.deltaTime);
-        float t3 = 1f - Mathf.Exp(-num2 * Time.deltaTime);
-        this.BowMesh.localPosition = Vector3.Lerp(this.BowMesh.localPosition, bowMesh.localPosition, t2);
-        this.BowMesh.localRotation = Quaternion.Lerp(this.BowMesh.localRotation, bowMesh.localRotation, t3);
+        float posBlend = 1f - Mathf.Exp(-posRate * Time.deltaTime);
+        float rotBlend = 1f - Mathf.Exp(-rotRate * Time.deltaTime);
+        this.BowMesh.localPosition = Vector3.Lerp(this.BowMesh.localPosition, targetPoint.localPosition, posBlend);
+        this.BowMesh.localRotation = Quaternion.Lerp(this.BowMesh.localRotation, targetPoint.localRotation, rotBlend);
     }
 
     /// <summary>
@@ -347,14 +347,14 @@ public class BowThings : MonoBehaviour
     private void BowAttack(float force, int adir)
     {
         this.weap.SwingsLeft -= 1f;
-        float syncTime = global::pelberia.Online.Things.CurrentTime;
-        float num = Mathf.Clamp(force, 0f, 1f);
+        float syncTime = pelberia.Online.Things.CurrentTime;
+        float actualForce = Mathf.Clamp(force, 0f, 1f);
         // The arrow spawns 0.25 units ahead of the witch along the aim.
-        Vector3 vector = this.witchMove.transform.position + this.aimDir.normalized * 0.25f;
-        this.ShootBow(syncTime, this.aimDir, adir, num, vector);
+        Vector3 spawnPos = this.witchMove.transform.position + this.aimDir.normalized * 0.25f;
+        this.ShootBow(syncTime, this.aimDir, adir, actualForce, spawnPos);
         if (this.witchMove.DummyWitch != null)
         {
-            this.witchMove.DummyWitch.ShootBow(syncTime, this.aimDir, vector, adir, num);
+            this.witchMove.DummyWitch.ShootBow(syncTime, this.aimDir, spawnPos, adir, actualForce);
         }
     }
 
@@ -364,11 +364,11 @@ public class BowThings : MonoBehaviour
     /// </summary>
     public void ShootBow(float syncTime, Vector3 swingD, int adir, float force, Vector3 sp)
     {
-        float num = global::pelberia.Online.Things.CurrentTime - syncTime;
+        float delay = pelberia.Online.Things.CurrentTime - syncTime;
         // Clock skew can make the delay negative; it is treated as zero.
-        if (num < 0f)
+        if (delay < 0f)
         {
-            num = 0f;
+            delay = 0f;
         }
         this.Shooting = true;
         this.shootPos = sp;
@@ -379,7 +379,7 @@ public class BowThings : MonoBehaviour
         this.attackForce = force;
         this.CurrentState = State.Attack;
         this.SyncedState = State.Attack;
-        this.AttackTimer = 0f + num;
+        this.AttackTimer = 0f + delay;
         // At most 0.15 s is skipped, so even a late copy still reaches the launch step and fires
         // its arrow.
         this.AttackTimer = Mathf.Clamp(this.AttackTimer, 0f, 0.15f);
@@ -458,27 +458,27 @@ public class BowThings : MonoBehaviour
     private void LegMeetBow()
     {
         Vector3 position = this.BowMesh.position;
-        LegStepper legStepper = null;
-        float num = float.PositiveInfinity;
-        foreach (LegStepper legStepper2 in this.legs)
+        LegStepper chosenLeg = null;
+        float chosenDist = float.PositiveInfinity;
+        foreach (LegStepper leg in this.legs)
         {
             // Every leg is untargeted first, including the one picked last time.
-            legStepper2.UnTarget();
-            float num2 = Vector3.Distance(position, legStepper2.transform.position);
+            leg.UnTarget();
+            float legDist = Vector3.Distance(position, leg.transform.position);
             // A leg counts as free only if its TargetPoint is exactly zero; if none are free, no
             // leg follows the bow.
-            if (num2 < num && legStepper2.TargetPoint == Vector3.zero)
+            if (legDist < chosenDist && leg.TargetPoint == Vector3.zero)
             {
-                legStepper = legStepper2;
-                num = num2;
+                chosenLeg = leg;
+                chosenDist = legDist;
             }
         }
-        if (legStepper == null)
+        if (chosenLeg == null)
         {
             return;
         }
-        this.swordedLeg = legStepper;
-        legStepper.GetSpecialTarget(this.BowMesh);
+        this.swordedLeg = chosenLeg;
+        chosenLeg.GetSpecialTarget(this.BowMesh);
     }
 
     public enum State
