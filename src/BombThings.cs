@@ -66,10 +66,10 @@ public class BombThings : MonoBehaviour
 
         legs = witchMove.GetComponentsInChildren<LegStepper>();
 
-        ParticleSystem.EmissionModule emission = LoadPart.emission;
-        emission.enabled = false;
-        ParticleSystem.EmissionModule emission2 = LaunchPart.emission;
-        emission2.enabled = false;
+        ParticleSystem.EmissionModule loadEmission = LoadPart.emission;
+        loadEmission.enabled = false;
+        ParticleSystem.EmissionModule launchEmission = LaunchPart.emission;
+        launchEmission.enabled = false;
 
         AimLine.transform.parent = GameObject.FindWithTag("TempDad").transform;
         AimLine.SetActive(false);
@@ -230,8 +230,8 @@ public class BombThings : MonoBehaviour
 
         LoadSound.Play();
 
-        ParticleSystem.EmissionModule emission = LoadPart.emission;
-        emission.enabled = true;
+        ParticleSystem.EmissionModule loadEmission = LoadPart.emission;
+        loadEmission.enabled = true;
         
         LegMeetBomb();
     }
@@ -304,10 +304,10 @@ public class BombThings : MonoBehaviour
                     // Recoil pushes the witch opposite to the throw direction.
                     witchMove.Rb.AddForce(swingDir * -10, ForceMode.Impulse);
                     attackStart = false;
-                    ParticleSystem.EmissionModule emission2 = LaunchPart.emission;
-                    emission2.enabled = true;
-                    ParticleSystem.EmissionModule emission = LoadPart.emission;
-                    emission.enabled = false;
+                    ParticleSystem.EmissionModule launchEmission = LaunchPart.emission;
+                    launchEmission.enabled = true;
+                    ParticleSystem.EmissionModule loadEmission = LoadPart.emission;
+                    loadEmission.enabled = false;
                     LaunchSound.Play();
 
                     Vector3 frc = swingDir;
@@ -339,8 +339,8 @@ public class BombThings : MonoBehaviour
         Throwing = false;
         Aiming = false;
         AttackTimer = 0;
-        ParticleSystem.EmissionModule emission = LaunchPart.emission;
-        emission.enabled = false;
+        ParticleSystem.EmissionModule launchEmission = LaunchPart.emission;
+        launchEmission.enabled = false;
 
         if (swordedLeg != null)
         {
@@ -368,8 +368,8 @@ public class BombThings : MonoBehaviour
         if (SyncedState != CurrentState)
         {
             SyncedState = CurrentState;
-            int l = (int)SyncedState;
-            witchMove.DummyWitch.SyncBombState(l);
+            int syncState = (int)SyncedState;
+            witchMove.DummyWitch.SyncBombState(syncState);
         }
     }
 
