@@ -384,8 +384,8 @@ public class BowThings : MonoBehaviour
         // its arrow.
         this.AttackTimer = Mathf.Clamp(this.AttackTimer, 0f, 0.15f);
         this.LoadSound.Play();
-        ParticleSystem.EmissionModule emission = this.LoadPart.emission;
-        emission.enabled = true;
+        ParticleSystem.EmissionModule loadEmission = this.LoadPart.emission;
+        loadEmission.enabled = true;
         this.LegMeetBow();
     }
 
@@ -399,8 +399,8 @@ public class BowThings : MonoBehaviour
         this.Shooting = false;
         this.Aiming = false;
         this.AttackTimer = 0f;
-        ParticleSystem.EmissionModule emission = this.LaunchPart.emission;
-        emission.enabled = false;
+        ParticleSystem.EmissionModule launchEmission = this.LaunchPart.emission;
+        launchEmission.enabled = false;
         if (this.swordedLeg != null)
         {
             this.swordedLeg.SpecialTarget = null;
