@@ -41,9 +41,9 @@ public class SpellbookGui : MonoBehaviour
         }
         else
         {
-            float t2 = 1f - Mathf.Exp(-8f * Time.deltaTime);
-            this.BookFollow.localPosition = Vector3.Lerp(this.BookFollow.localPosition, this.ClosePlace.localPosition, t2);
-            this.BookFollow.localRotation = Quaternion.Lerp(this.BookFollow.localRotation, this.ClosePlace.localRotation, t2);
+            float t = 1f - Mathf.Exp(-8f * Time.deltaTime);
+            this.BookFollow.localPosition = Vector3.Lerp(this.BookFollow.localPosition, this.ClosePlace.localPosition, t);
+            this.BookFollow.localRotation = Quaternion.Lerp(this.BookFollow.localRotation, this.ClosePlace.localRotation, t);
             // Reuses the timer set in CloseBook: the legs are released 0.25 s after closing, and
             // only once per opening.
             this.timer -= Time.deltaTime;
@@ -84,9 +84,9 @@ public class SpellbookGui : MonoBehaviour
         GameControl.control.noMove = true;
         // Faces the witch toward the camera, flattened to horizontal. Setting both RotTarget and
         // the transform makes the turn immediate.
-        Vector3 vector = -Camera.main.transform.forward;
-        vector.y = 0f;
-        Quaternion rotTarget = Quaternion.LookRotation(vector);
+        Vector3 toCamera = -Camera.main.transform.forward;
+        toCamera.y = 0f;
+        Quaternion rotTarget = Quaternion.LookRotation(toCamera);
         this.WitchMove.RotTarget = rotTarget;
         this.WitchMove.transform.rotation = rotTarget;
         this.Hook.SpecialTargetALeg(this.BookFollow, false);
