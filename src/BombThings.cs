@@ -44,7 +44,7 @@ public class BombThings : MonoBehaviour
     public Collider PlayerColli;
 
     private LegStepper[] legs;
-    private LegStepper swordedLeg;
+    private LegStepper bombLeg;
 
     public State CurrentState;
     public State SyncedState;
@@ -342,9 +342,9 @@ public class BombThings : MonoBehaviour
         ParticleSystem.EmissionModule launchEmission = LaunchPart.emission;
         launchEmission.enabled = false;
 
-        if (swordedLeg != null)
+        if (bombLeg != null)
         {
-            swordedLeg.SpecialTarget = null;
+            bombLeg.SpecialTarget = null;
         }
 
         pressLeftTimer = 0;
@@ -409,7 +409,7 @@ public class BombThings : MonoBehaviour
             return;
         }
 
-        swordedLeg = met;
+        bombLeg = met;
         met.GetSpecialTarget(BombBagMesh);
     }
 }

@@ -43,7 +43,7 @@ public class BowThings : MonoBehaviour
     public GameObject BombArrow;
     public Collider PlayerColli;
     private LegStepper[] legs;
-    private LegStepper swordedLeg;
+    private LegStepper bowLeg;
     public State CurrentState;
     public State SyncedState;
 
@@ -401,9 +401,9 @@ public class BowThings : MonoBehaviour
         this.AttackTimer = 0f;
         ParticleSystem.EmissionModule launchEmission = this.LaunchPart.emission;
         launchEmission.enabled = false;
-        if (this.swordedLeg != null)
+        if (this.bowLeg != null)
         {
-            this.swordedLeg.SpecialTarget = null;
+            this.bowLeg.SpecialTarget = null;
         }
         this.bowLeftTimer = 0f;
         this.bowUpTimer = 0f;
@@ -477,7 +477,7 @@ public class BowThings : MonoBehaviour
         {
             return;
         }
-        this.swordedLeg = chosenLeg;
+        this.bowLeg = chosenLeg;
         chosenLeg.GetSpecialTarget(this.BowMesh);
     }
 
