@@ -31,9 +31,9 @@ public class TableControl : MonoBehaviour
     public void StartTable()
     {
         // Coins from the previous round are destroyed before the pots are re-seeded.
-        foreach (GameObject gameObject in coinList)
+        foreach (GameObject coin in coinList)
         {
-            Destroy(gameObject);
+            Destroy(coin);
         }
 
         canBet = true;
@@ -52,12 +52,12 @@ public class TableControl : MonoBehaviour
         // side A wins.
         if (PhotonNetwork.IsMasterClient)
         {
-            float f = Random.Range(0f, 10f);
-            bool b = false;
-            if (f > 5)
-                b = true;
+            float roll = Random.Range(0f, 10f);
+            bool aWins = false;
+            if (roll > 5)
+                aWins = true;
 
-            PV.RPC(nameof(RPCAorB), RpcTarget.All, b);
+            PV.RPC(nameof(RPCAorB), RpcTarget.All, aWins);
         }
 
         Tipper.rotation = Quaternion.LookRotation(Vector3.up, Vector3.up);
@@ -84,10 +84,10 @@ public class TableControl : MonoBehaviour
             // payout follows at 2.25 s.
             if (timer > 2)
             {
-                var t = TipA;
+                var winningTip = TipA;
                 if (aorb == false)
-                    t = TipB;
-                var targetRot = Quaternion.LookRotation(t.position - Tipper.position,
+                    winningTip = TipB;
+                var targetRot = Quaternion.LookRotation(winningTip.position - Tipper.position,
                     Vector3.up);
                 var lerpTipper = 1f - Mathf.Exp(-30 * Time.deltaTime);
                 Tipper.rotation = Quaternion.Lerp(Tipper.rotation, targetRot, lerpTipper);
