@@ -173,16 +173,16 @@ public class PartyControl : MonoBehaviour
         ClockTimer = 0;
 
         float time = Things.CurrentTime;
-        int g = loadedGame;
+        int nextGame = loadedGame;
         if (CurrentState == State.Table)
-            g++;
-        if (g >= Game.Games.Length)
-            g = 0;
+            nextGame++;
+        if (nextGame >= Game.Games.Length)
+            nextGame = 0;
 
         // The sender's time travels with the RPC so that each receiver can subtract its own
         // latency from the 2-second delay.
-        PV.RPC(nameof(RPCChangeState), RpcTarget.Others, newState, g, time);
-        RPCChangeState(newState, g, time);
+        PV.RPC(nameof(RPCChangeState), RpcTarget.Others, newState, nextGame, time);
+        RPCChangeState(newState, nextGame, time);
     }
 
     [PunRPC]
@@ -190,12 +190,12 @@ public class PartyControl : MonoBehaviour
     {
         changeToState = newState;
         // Latency is clamped at zero so clock skew can never lengthen the delay beyond 2 seconds.
-        float t = Things.CurrentTime - time;
-        if (t < 0)
-            t = 0;
+        float latency = Things.CurrentTime - time;
+        if (latency < 0)
+            latency = 0;
 
         loadedGame = nr;
-        changeDelay = 2 - t;
+        changeDelay = 2 - latency;
         changing = true;
     }
 
@@ -289,13 +289,13 @@ public class PartyControl : MonoBehaviour
         if (PV.IsMine == false)
             return;
 
-        DummyWitch[] coll = GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>();
+        DummyWitch[] dummies = GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>();
 
-        for (int i = 0; i < coll.Length; i++)
+        for (int i = 0; i < dummies.Length; i++)
         {
             Vector3 pos = Table.PlayerPlaces[i].position;
             Quaternion rot = Table.PlayerPlaces[i].rotation;
-            coll[i].MoveLocalToPos(pos, rot);
+            dummies[i].MoveLocalToPos(pos, rot);
         }
     }
 

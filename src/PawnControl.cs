@@ -61,8 +61,8 @@ public class PawnControl : MonoBehaviour
             // CanRoll is consumed here, so each opening allows a single roll.
             table.CanRoll = false;
 
-            int i = UnityEngine.Random.Range(1, 3);
-            currentDot += i;
+            int roll = UnityEngine.Random.Range(1, 3);
+            currentDot += roll;
             // Passing the last dot counts as a win and sends the pawn back to the start.
             if (currentDot >= table.Dots.Length)
             {
