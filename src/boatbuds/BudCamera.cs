@@ -125,8 +125,8 @@ namespace boatbuds
                 {
                     lookPos += (TableTarget.position - lookPos) / 2.29f;
                 }
-                float dampFactor2 = 1f - Mathf.Exp(-5f * Time.deltaTime);
-                transform.position = Vector3.Lerp(transform.position, lookPos, dampFactor2);
+                float followFactor = 1f - Mathf.Exp(-5f * Time.deltaTime);
+                transform.position = Vector3.Lerp(transform.position, lookPos, followFactor);
 
                 // If the pivot falls more than 30 units behind the lead point, it jumps there
                 // instead of gliding across.

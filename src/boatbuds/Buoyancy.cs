@@ -70,14 +70,14 @@ namespace boatbuds
                         }
                         SplashPart.transform.position = splaspas;
 
-                        Vector3 lookDir2 = transform.forward;
-                        lookDir2.y = 0f;
-                        Quaternion lookRot2 = Quaternion.LookRotation(lookDir2, Vector3.up);
-                        SplashPart.transform.rotation = lookRot2;
+                        Vector3 flatForward = transform.forward;
+                        flatForward.y = 0f;
+                        Quaternion splashRot = Quaternion.LookRotation(flatForward, Vector3.up);
+                        SplashPart.transform.rotation = splashRot;
 
 
-                        ParticleSystem.EmissionModule em2 = SplashPart.emission;
-                        em2.enabled = true;
+                        ParticleSystem.EmissionModule emission = SplashPart.emission;
+                        emission.enabled = true;
                     }
 
                 }
@@ -86,11 +86,11 @@ namespace boatbuds
                 // Out of water the emitter is switched off, and only if it was on.
                 if (SplashPart != null)
                 {
-                    ParticleSystem.EmissionModule em = SplashPart.emission;
-                    if (em.enabled)
+                    ParticleSystem.EmissionModule emission = SplashPart.emission;
+                    if (emission.enabled)
                     {
-                            ParticleSystem.EmissionModule em3 = SplashPart.emission;
-                            em3.enabled = false;
+                            ParticleSystem.EmissionModule stopEmission = SplashPart.emission;
+                            stopEmission.enabled = false;
                     }
                 }
             }
