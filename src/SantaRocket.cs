@@ -61,8 +61,8 @@ public class SantaRocket : MonoBehaviour
     }
     private void Start() {
         ClockTimer = 2f;
-        var main = FirePart.emission;
-        main.enabled = false;
+        var fireEmission = FirePart.emission;
+        fireEmission.enabled = false;
     }
     /// <summary>
     /// Nothing runs outside a room, because state changes depend on RPCs and on the master client.
@@ -151,8 +151,8 @@ public class SantaRocket : MonoBehaviour
         WitchMove.Hook.UnHook();
         BudCam.Rocketing = true;
         BudCam.SideScrolling = false;
-        var main = FirePart.emission;
-        main.enabled = true;
+        var fireEmission = FirePart.emission;
+        fireEmission.enabled = true;
         DummyWitch[] dummies = GameObject.FindWithTag("Dummies").GetComponentsInChildren<DummyWitch>();
         foreach (var item in dummies) {
             item.Hidden = true;
@@ -181,8 +181,8 @@ public class SantaRocket : MonoBehaviour
             targetRot = Quaternion.LookRotation(moveDir, Vector3.up);
             targetRot *= Quaternion.Euler(-90f, 0f, 0f);
         }
-        float ste = 1f - Mathf.Exp(-2.5f * Time.deltaTime);
-        transform.rotation = Quaternion.Lerp(transform.rotation, targetRot, ste);
+        float turnStep = 1f - Mathf.Exp(-2.5f * Time.deltaTime);
+        transform.rotation = Quaternion.Lerp(transform.rotation, targetRot, turnStep);
         Spinny.Rotate(Vector3.up * 400f * Time.deltaTime, Space.Self);
         // The delivery text from the last round is cleared once three quarters of the flight time
         // has passed, which is 4 s left out of 16.
@@ -217,8 +217,8 @@ public class SantaRocket : MonoBehaviour
         WitchMove.Rb.isKinematic = false;
         BudCam.Rocketing = false;
         BudCam.SideScrolling = false;
-        var main = FirePart.emission;
-        main.enabled = false;
+        var fireEmission = FirePart.emission;
+        fireEmission.enabled = false;
     }
     private void Delivering() {
         Vector3 targetPos = FlyTargets[CurrentTarget].position;
@@ -226,9 +226,9 @@ public class SantaRocket : MonoBehaviour
         float step = 1f - Mathf.Exp(-5f * Time.deltaTime);
         RocketLid.localRotation = Quaternion.Lerp(RocketLid.localRotation, OpenLid.localRotation, step);
         Spinny.rotation = Quaternion.Lerp(Spinny.rotation, Quaternion.Euler(0f,270f,0f), step);
-        float ste = 1f - Mathf.Exp(-3f * Time.deltaTime);
-        transform.position = Vector3.Lerp(transform.position, targetPos, ste);
-        transform.rotation = Quaternion.Lerp(transform.rotation, targetRot, ste);
+        float settleStep = 1f - Mathf.Exp(-3f * Time.deltaTime);
+        transform.position = Vector3.Lerp(transform.position, targetPos, settleStep);
+        transform.rotation = Quaternion.Lerp(transform.rotation, targetRot, settleStep);
         winnerString = "";
         if (!PhotonNetwork.IsMasterClient) {
             return;
