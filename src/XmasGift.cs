@@ -57,21 +57,21 @@ public class DeliveryScoreboard : MonoBehaviour
     {
         GuiRect.width = Screen.width / 6;
 
-        GUIStyle gUIStyle = new GUIStyle(GUI.skin.textField);
-        gUIStyle.normal.textColor = Color.white;
-        gUIStyle.normal.background = Background;
-        gUIStyle.focused.background = Background;
-        gUIStyle.hover.background = Background;
-        gUIStyle.wordWrap = false;
-        gUIStyle.richText = false;
-        gUIStyle.font = ChatFont;
-        gUIStyle.alignment = TextAnchor.MiddleLeft;
+        GUIStyle style = new GUIStyle(GUI.skin.textField);
+        style.normal.textColor = Color.white;
+        style.normal.background = Background;
+        style.focused.background = Background;
+        style.hover.background = Background;
+        style.wordWrap = false;
+        style.richText = false;
+        style.font = ChatFont;
+        style.alignment = TextAnchor.MiddleLeft;
         // Font size scales with width. Below 15 it is pulled 69% of the way toward 15, e.g. a 1280
         // px width gives 10, which becomes 13.
-        int fnt = Mathf.FloorToInt(Screen.width / 128);
-        if (fnt < 15)
-            fnt += Mathf.FloorToInt((15 - fnt) * 0.69f);
-        gUIStyle.fontSize = fnt;
+        int fontSize = Mathf.FloorToInt(Screen.width / 128);
+        if (fontSize < 15)
+            fontSize += Mathf.FloorToInt((15 - fontSize) * 0.69f);
+        style.fontSize = fontSize;
 
         GUI.SetNextControlName("");
         GUILayout.BeginArea(GuiRect);
@@ -84,7 +84,7 @@ public class DeliveryScoreboard : MonoBehaviour
             {
                 s = "0" + s;
             }
-            GUILayout.Label($"{DeliveryList[i].SantaName}" + " - " + s, gUIStyle);
+            GUILayout.Label($"{DeliveryList[i].SantaName}" + " - " + s, style);
         }
 
         GUILayout.EndArea();
