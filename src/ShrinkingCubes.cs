@@ -77,25 +77,25 @@ public class ShrinkingCubes : MonoBehaviour
                 break;
         }
         float offsetDist = 18f;
-        Vector3 rayOffset = new Vector3(xdir * offsetDist, 0f, zdir * offsetDist);
-        Vector3 spawnPos = lastSpawnPos + rayOffset;
+        Vector3 stepOffset = new Vector3(xdir * offsetDist, 0f, zdir * offsetDist);
+        Vector3 spawnPos = lastSpawnPos + stepOffset;
         Quaternion spawnRot = transform.rotation;
         lastSpawnPos = spawnPos;
         PV.RPC("RPCSpawnCube", RpcTarget.Others, syncTime, cubeIndex, spawnPos, spawnRot);
         RPCSpawnCube(syncTime, cubeIndex, spawnPos, spawnRot);
     }
     [PunRPC]
-    private void RPCSpawnCube(float syncTime, int ci, Vector3 pos, Quaternion rot) {
+    private void RPCSpawnCube(float syncTime, int cubeIndex, Vector3 pos, Quaternion rot) {
         DuelMap.SetActive(false);
         float diff = Things.CurrentTime - syncTime;
         if (diff < 0f) {
             diff = 0f;
         }
-        float offset = 3f - diff;
-        offset = Mathf.Clamp(offset, 0f, 3f);
-        GameObject newCube = Instantiate(CubePrefabs[ci], pos, rot);
+        float shrinkDelay = 3f - diff;
+        shrinkDelay = Mathf.Clamp(shrinkDelay, 0f, 3f);
+        GameObject newCube = Instantiate(CubePrefabs[cubeIndex], pos, rot);
         newCube.transform.parent = transform;
-        newCube.GetComponent<ShrinkCube>().ShrinkDelay = offset;
+        newCube.GetComponent<ShrinkCube>().ShrinkDelay = shrinkDelay;
     }
     /// <summary>
     /// The first cube replaces the duel map in place, and later cubes walk outward from it.
