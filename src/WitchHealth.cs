@@ -142,7 +142,7 @@ public class WitchHealth : MonoBehaviour
 		{
 			// Four hearts per hit point. Heart i shows when hp*4 >= i; for example, hp 0.5 gives
 			// 2, so hearts 0 to 2 show. Heart 0 shows for any hp of 0 or more.
-			if (this.currentHp * 4f >= (float)i)
+			if (this.currentHp * 4f >= i)
 			{
 				this.Hearts[i].SetActive(true);
 			}

@@ -378,7 +378,7 @@ public class WitchMovement : MonoBehaviour
 			Quaternion poundRotation = Quaternion.LookRotation(Vector3.down, Vector3.up);
 			poundRotation *= Quaternion.Euler(90f, 0f, 0f);
 			int yaw = UnityEngine.Random.Range(0, 359);
-			poundRotation *= Quaternion.Euler(0f, (float)yaw, 0f);
+			poundRotation *= Quaternion.Euler(0f, yaw, 0f);
 			this.RotTarget = poundRotation;
 			this.Butting = true;
 			velocity *= 0.2f;
